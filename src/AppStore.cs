@@ -15,5 +15,7 @@ public enum AppStore
     TresDm,
     Oculus,
     Steam,
-    Unlocked
+    Unlocked,
+    Preview,
+    Web
 }

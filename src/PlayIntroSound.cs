@@ -271,7 +271,7 @@ public class PlayIntroSound : MonoBehaviour {
 			if (GUI.Button(new Rect(xwidth / 2 - 130, yheight - 80, 260, 60), LanguageManager.GetText("Download New Version"))) {
 				if (Application.platform == RuntimePlatform.OSXPlayer) Application.OpenURL(string.Concat(string.Concat(string.Concat(string.Concat(("http://www.game-site.example/"), (gameNameURL)), ("/downloads/MacOSX/")), (gameNameURL)), (".zip")));
 				if (Application.platform == RuntimePlatform.WindowsPlayer) Application.OpenURL(string.Concat(string.Concat(string.Concat(string.Concat(("http://www.game-site.example/"), (gameNameURL)), ("/downloads/Windows/")), (gameNameURL)), (".zip")));
-				if (Application.platform == RuntimePlatform.LinuxPlayer) Shell.shell("xdg-open", string.Concat(string.Concat(string.Concat(string.Concat(("http://www.game-site.example/"), (gameNameURL)), ("/downloads/Linux/")), (gameNameURL)), (".zip")));
+				if (Application.platform == RuntimePlatform.LinuxPlayer) Boo.Lang.Builtins.shell("xdg-open", string.Concat(string.Concat(string.Concat(string.Concat(("http://www.game-site.example/"), (gameNameURL)), ("/downloads/Linux/")), (gameNameURL)), (".zip")));
 			}
 		}
 		GUI.skin.label.alignment = TextAnchor.UpperLeft;
