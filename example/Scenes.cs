@@ -10,7 +10,17 @@ public static partial class Scenes {
 		Engine.LayerNames[9] = "Car";
 		Engine.Scenes["Splash"] = Splash;
 		Engine.Scenes["Settings"] = Settings;
+		RegisterMenus();
+		RegisterIslands();
+		RegisterRace();
 	}
+
+	// Each group of scenes registers its builders in its own file.
+	static partial void RegisterMenus();
+	static partial void RegisterIslands();
+	static partial void RegisterRace();
+	/// <summary>The race's part of a game scene (cars, camera, HUD), added by the race's builders.</summary>
+	static partial void AddRace(GameObject spawn);
 
 	// Placeholder art.
 	public static Texture2D Tex(string name, int size = 4) => new Texture2D(size, size) { name = name };
