@@ -60,7 +60,7 @@ public static partial class Scenes {
 
 	static void Settings() {
 		Add<GUISettingss>(Make("SettingsGUI"), g => {
-			g.colorsList = Texs("color", 9); g.rendTexture = new RenderTexture(400, 400, 16);
+			g.colorsList = Texs("color", 9); g.rendTexture = new RenderTexture(400, 400, 16) { name = "showroom" };
 			g.islandTexture = Texs("island", 6); g.trackTexture = Texs("track", 6);
 			g.raceLeft = Tex("raceLeft"); g.raceRight = Tex("raceRight");
 			g.quabetixSkin = Skin("quabetix"); g.skinImage = Skin("image"); g.skinFlags = Skins("flag", 12);
