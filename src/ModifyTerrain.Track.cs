@@ -36,7 +36,6 @@ public partial class ModifyTerrain
 		{
 			return;
 		}
-		float[,] heights = terrain.GetHeights(0, 0, terrain.heightmapWidth, terrain.heightmapHeight);
 		List<TreeInstance> trees = new List<TreeInstance>();
 		// One chance in three a tree on each 20-unit cell of the island, at a random spot in it.
 		int cells = (int)(terrain.size.x / 20);
@@ -46,12 +45,12 @@ public partial class ModifyTerrain
 			{
 				float u = (i + Random.value) / cells;
 				float v = (k + Random.value) / cells;
-				if (Random.value > 0.33f || !Growing(heights, wide, u, v))
+				if (Random.value > 0.33f || !Growing(wide, u, v))
 				{
 					continue;
 				}
 				TreeInstance tree = new TreeInstance();
-				tree.position = new Vector3(u, GroundAt(heights, u, v), v);
+				tree.position = new Vector3(u, terrain.GetInterpolatedHeight(u, v) / terrain.size.y, v);
 				tree.prototypeIndex = Random.Range(0, kinds);
 				tree.widthScale = Random.Range(0.8f, 1.2f);
 				tree.heightScale = tree.widthScale;
@@ -66,7 +65,6 @@ public partial class ModifyTerrain
 		int kinds = terrain.detailPrototypes.Length;
 		int w = terrain.detailResolution;
 		int h = w;
-		float[,] heights = terrain.GetHeights(0, 0, terrain.heightmapWidth, terrain.heightmapHeight);
 		for (int layer = 0; layer < kinds; layer++)
 		{
 			int[,] grass = new int[h, w];
@@ -77,7 +75,7 @@ public partial class ModifyTerrain
 					float u = (x + 0.5f) / w;
 					float v = (z + 0.5f) / h;
 					// Each detail kind takes about its share of the cells, one to three plants.
-					if (Random.Range(0, kinds) == layer && Growing(heights, wide, u, v))
+					if (Random.Range(0, kinds) == layer && Growing(wide, u, v))
 					{
 						grass[z, x] = Random.Range(1, 4);
 					}
@@ -86,16 +84,11 @@ public partial class ModifyTerrain
 			terrain.SetDetailLayer(0, 0, layer, grass);
 		}
 	}
-	// Normalized ground height at (u, v), the nearest heightmap sample.
-	private float GroundAt(float[,] heights, float u, float v)
-	{
-		return heights[(int)Mathf.Round(v * (heights.GetLength(0) - 1)), (int)Mathf.Round(u * (heights.GetLength(1) - 1))];
-	}
 	// Dry land away from the road: over the water (the scene's level, and at least the road's floor
 	// of 22 that BuildTrack and CreateCheckPoints keep above it) and black on widesplatmap.
-	private bool Growing(float[,] heights, Texture2D wide, float u, float v)
+	private bool Growing(Texture2D wide, float u, float v)
 	{
-		if (GroundAt(heights, u, v) * terrain.size.y <= Mathf.Max(UnderwaterEffects.waterLevel, 22))
+		if (terrain.GetInterpolatedHeight(u, v) <= Mathf.Max(UnderwaterEffects.waterLevel, 22))
 		{
 			return false;
 		}

@@ -593,7 +593,8 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 		}
 		if (Application.platform == RuntimePlatform.LinuxPlayer)
 		{
-			path = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/Library/Application Support/quabeTix Games/Island Racer";
+			// The home folder: on .NET, Personal is ~/Documents, or empty when that is missing.
+			path = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + "/Library/Application Support/quabeTix Games/Island Racer";
 			if (!Directory.Exists(path))
 			{
 				Directory.CreateDirectory(path);
