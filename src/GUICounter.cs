@@ -348,7 +348,8 @@ public class GUINavegation : MonoBehaviour
         if (loading) return;
         if (GUISettingss.disabled && gamestate == "STARTEDONLINE")
         {
-            showchat = false;
+            // Racing online and logged in: the chat stays open (Car ignores its typing keys).
+            showchat = true;
             GUI.skin = skinalone;
             if (GUI.Button(new Rect(this.maxwidth / 2 - 60, 0, 120, 60), LanguageManager.GetText("Logout"))) StopGame();
         }
@@ -438,6 +439,16 @@ public class GUINavegation : MonoBehaviour
                 }
             }
         }
+        if (showchat) chatwindowRect = GUI.Window(0, chatwindowRect, ChatWindow, "Chat");
+    }
+
+    /// <summary>
+    /// The chat window: the log, and the field for the line that Enter sends (see Update).
+    /// </summary>
+    public void ChatWindow(int windowID)
+    {
+        GUI.Label(new Rect(10, 20, chatwindowRect.width - 20, chatwindowRect.height - 80), chatLog, chatStyle);
+        myText = GUI.TextField(new Rect(10, chatwindowRect.height - 50, chatwindowRect.width - 20, 40), myText);
     }
 
     public void SendChatMsg()
@@ -477,8 +488,8 @@ public class GUINavegation : MonoBehaviour
 
     public static void StopGame()
     {
-        // SendMsg is an IEnumerator called here without StartCoroutine.
-        GUIQuabetix.instance.SendMsg("Stop Game from " + GUIQuabetix.username + " to " + GUIQuabetix.opponent);
+        // StopGame is static, so the stop message runs as a coroutine on GUIQuabetix.instance.
+        GUIQuabetix.instance.StartCoroutine(GUIQuabetix.instance.SendMsg("Stop Game from " + GUIQuabetix.username + " to " + GUIQuabetix.opponent));
         // The teardown order is: send the stop message, set gologout so the next Update logs out,
         // reset the online state and mode back to 0, then disconnect.
         messagenabler = false;

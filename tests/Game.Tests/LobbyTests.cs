@@ -1,0 +1,192 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using Microsoft.AspNetCore.Builder;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The online lobby (job 13): the game in Settings, through its own WWW requests, against a lobby started
+/// for each test; the other player, Bob, is played by plain requests to the lobby.
+/// </summary>
+public class LobbyTests : Play, IDisposable {
+	// The game's requests go through this proxy, as http_proxy sends them in the example; no address, no proxy.
+	static readonly WebProxy proxy = new WebProxy();
+	[ModuleInitializer] internal static void RouteTheGame() => HttpClient.DefaultProxy = proxy;
+
+	readonly WebApplication lobby = Lobby.Start();
+	readonly HttpClient bob = new HttpClient();
+	readonly string room;
+	string bobId;
+
+	public LobbyTests() {
+		room = lobby.Urls.First() + "/RacingRoom/";
+		proxy.Address = new Uri(lobby.Urls.First());
+		GUIQuabetix.loggedin = GUIQuabetix.allTests = false;
+		GUIQuabetix.lastID = "0";
+		GUIQuabetix.opponent = string.Empty;
+		GUINavegation.gamestate = "RESTART";
+		GUINavegation.showchat = false;
+	}
+
+	public new void Dispose() {
+		Network.Disconnect();
+		proxy.Address = null;
+		lobby.StopAsync().Wait();
+		base.Dispose();
+	}
+
+	/// <summary>Runs frames, about a millisecond apart so that the lobby's answers come within game time, until done (10 s at most).</summary>
+	static void Until(Func<bool> done) {
+		for (Stopwatch clock = Stopwatch.StartNew(); !done() && clock.ElapsedMilliseconds < 10000; Thread.Sleep(1)) Engine.Frame();
+		Assert.True(done());
+	}
+
+	string Ask(string path, Dictionary<string, string> form = null) {
+		using HttpResponseMessage r = bob.Send(new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, room + path) { Content = form == null ? null : new FormUrlEncodedContent(form) });
+		return new StreamReader(r.Content.ReadAsStream()).ReadToEnd();
+	}
+
+	/// <summary>Bob polls the room (all its lines) and posts a line if given one.</summary>
+	string Bob(string line = "") {
+		bobId ??= Ask("blab.php?blab_name=available%23Bob").Split('\n')[7].Split('\'')[1];
+		return Ask("aroom.php", new Dictionary<string, string> { ["ajx_user"] = bobId, ["ajx_name"] = "available#Bob", ["ajx_last"] = "0", ["ajx_line"] = line });
+	}
+
+	/// <summary>Who is in the room, as Bob sees it.</summary>
+	string Room() => Bob().Split('^')[2];
+
+	static string Me => GUIQuabetix.username;
+
+	static void Shows(string control) => Assert.Contains(Screen(), l => l.StartsWith(control));
+
+	/// <summary>Settings, Online, then the check-and-login button, until the room lists the player.</summary>
+	void LogIn() {
+		Bob();
+		Engine.LoadScene("Settings");
+		Engine.Run(0.1f);
+		Click(930, 370); // Online
+		Click(680, 410); // check the network and log in
+		Engine.Frame();
+		Shows("Label [240,560,800,200] \"" + Text(0, "GUIQuabetixCheckingNetwork"));
+		Until(() => GUIQuabetix.loggedin && GUIQuabetix.friendslist.Length == 2);
+	}
+
+	[Fact]
+	public void CheckingTheNetworkLogsInATrialPlayerListedWithBob() {
+		// The room's controller is in the room too, but no player sees it.
+		Ask("aroom.php", new Dictionary<string, string> { ["ajx_user"] = "99", ["ajx_name"] = "control#quabeTix controller" });
+		LogIn();
+		Engine.Run(0.1f);
+		Assert.Matches("^Trial[0-9]{3}$", Me);
+		Shows("SelectionGrid [550,238,255,40] \"Bob\"");
+		Shows("SelectionGrid [705,238,100,40] \"available\"");
+		Shows("SelectionGrid [550,278,255,40] \"" + Me + "\"");
+		Shows("SelectionGrid [705,278,100,40] \"me\"");
+		Assert.Contains("available#" + Me + "*", Room());
+	}
+
+	[Fact]
+	public void BobsInvitationShowsTheGameAndNoRefusesIt() {
+		LogIn();
+		Bob("004 1 True invitation to " + Me + " withpublicip 127.0.0.1 andlocalip 127.0.0.1 natstatus D");
+		Until(() => GUIQuabetix.invitedby == "Bob");
+		Engine.Run(0.1f);
+		Shows("Label [570,240,240,200] \"" + Text(0, "YouHaveBeenInvited") + " " + GUISettingss.Game[1] + " " + Text(0, "by") + " Bob.");
+		Assert.Equal(Text(0, "Yes"), At(590, 420));
+		Click(740, 450); // No
+		Until(() => Bob().Contains("*004 Invitation denied from " + Me + " to Bob"));
+		Assert.Equal(string.Empty, GUIQuabetix.invitedby);
+	}
+
+	[Fact]
+	public void AnInvitationBobLeavesUnansweredIsWithdrawnAfterThirtySecondsAndARefusalIsTold() {
+		LogIn();
+		Click(600, 250); // Bob's row
+		Click(600, 490); // Invite
+		float invited = Time.time;
+		Until(() => Bob().Contains("004 " + GUISettingss.selectionGame + " False invitation to Bob withpublicip 127.0.0.1 andlocalip 127.0.0.1 natstatus D"));
+		Until(() => Bob().Contains("004 Invitation cancelled from " + Me + " to Bob"));
+		Assert.True(Time.time - invited > 30);
+		Assert.Equal(Text(0, "InvitationTimeOut"), GUIQuabetix.errorstring);
+
+		Engine.Run(3);
+		Click(600, 490);
+		Bob("004 Invitation denied from Bob to " + Me);
+		Until(() => GUIQuabetix.errorstring == "Bob did not accept your invitation.");
+		Assert.Equal(string.Empty, GUIQuabetix.invited);
+	}
+
+	[Fact]
+	public void BobSayingYesStartsTheGameAndHeConnectsToTheServer() {
+		LogIn();
+		Click(600, 250); // a double click on Bob's row invites him
+		Engine.Run(0.2f);
+		Click(600, 250);
+		Assert.Equal("Bob", GUIQuabetix.invited);
+		Bob("004 Invitation accepted from Bob to " + Me);
+		string ready = null;
+		Until(() => (ready = Bob().Split('|').FirstOrDefault(l => l.Contains(" Server ready from " + Me + " to Bob"))) != null);
+		using TcpClient peer = new TcpClient();
+		peer.Connect(IPAddress.Loopback, int.Parse(ready.Split('*')[2].Split(' ')[0]));
+		Until(() => GUIQuabetix.connectedtoserver);
+		Assert.Equal("RESTARTONLINE", GUINavegation.gamestate);
+		Assert.Contains("playing#" + Me + "*", Room());
+	}
+
+	/// <summary>Logged in, the invitation accepted, in a game scene with the chat room's parts (as the race's scenes have them).</summary>
+	void InGame(string opponent) {
+		LogIn();
+		GUIQuabetix.opponent = opponent;
+		GUINavegation.gamestate = "STARTEDONLINE"; // as the car's spawn sets it
+		Engine.Scenes["Online"] = () => { Scenes.Navigation(); Scenes.Add<GUIQuabetixGame>(Scenes.Make("GameRoom")); };
+		Engine.LoadScene("Online");
+		Engine.Run(0.1f);
+	}
+
+	[Fact]
+	public void TheChatSendsTypedLinesShowsBobsAndLogoutStopsTheGame() {
+		InGame("Bob");
+		Click(600, 480); // the chat window's text field
+		GUI.Type("hi Bob");
+		Engine.Frame();
+		Input.SetKey("return", true);
+		Engine.Frame();
+		Input.SetKey("return", false);
+		Until(() => Bob().Contains("Send Message from " + Me + " to Bob :hi Bob"));
+		Bob("Send Message from Bob to " + Me + " :hello");
+		Until(() => GUINavegation.chatLog.Contains("Bob     : hello"));
+		Engine.Run(0.1f);
+		Assert.Contains(Screen(), l => l.StartsWith("Label [550,230,180,220]") && l.Contains((Me + "        ").Substring(0, 8) + ": hi Bob"));
+
+		Click(640, 30); // Logout
+		Until(() => !Room().Contains("#" + Me + "*"));
+		Assert.Contains("Stop Game from " + Me + " to Bob", Bob());
+	}
+
+	[Fact]
+	public void AnOpponentMissingFromFourPollsInARowEndsTheOnlineGame() {
+		InGame("Ghost");
+		float start = Time.time;
+		Until(() => GUINavegation.chatLog.Contains("Ghost is not online. Disconnecting..."));
+		Assert.InRange(Time.time - start, 5f, 8f);
+		Until(() => !GUIQuabetix.loggedin);
+		Assert.Equal(0, GUISettingss.selectionMode);
+	}
+
+	[Fact]
+	public void LogoutLeavesTheList() {
+		LogIn();
+		Click(700, 490); // Logout
+		Until(() => !GUIQuabetix.loggedin);
+		Assert.DoesNotContain("#" + Me + "*", Room());
+		Assert.Contains("Button [580,380,200,60] \"" + Text(0, "SettingsLogin") + "\"", Screen());
+	}
+}
