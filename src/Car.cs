@@ -440,7 +440,7 @@ public class Car : MonoBehaviour
 	/// <summary>
 	/// The scriptWheel fields that Update and FixedUpdate dereference are assigned only here.
 	/// </summary>
-	public void  Main (){
+	public void  Awake (){
 		GetComponent<Rigidbody>().centerOfMass = centerOfMass;
 		scriptWheelFL = wheelFL.GetComponent("Wheel") as Wheel;
 		scriptWheelFR = wheelFR.GetComponent("Wheel") as Wheel;

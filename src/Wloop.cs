@@ -10,7 +10,7 @@ public class Wloop : MonoBehaviour {
 	/// Every pass waits loopLength first, so a new length applies from the next interval and a
 	/// sound comes only after a full wait.
 	/// </summary>
-	public virtual IEnumerator Main () {
+	public virtual IEnumerator Start () {
 		while(true)
 		{
 		    if(playornot)

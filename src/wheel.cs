@@ -492,7 +492,7 @@ public class Wheel : MonoBehaviour {
 	/// <summary>
 	/// Start reads parent, graphic and splash, so this must run before Start.
 	/// </summary>
-	public virtual void Main () {
+	public virtual void Awake () {
 		parent = transform.root.GetComponent<Rigidbody>();
 		graphic = transform.Find("Graphic");
 		emitter = transform.Find("Dirt FX");

@@ -98,7 +98,12 @@ namespace UnityEngine
 
 		// Host API: a click at a screen point for the next OnGUI pass, text typed into the focused field,
 		// and the last pass's controls with the visible GUIText and TextMesh texts, one a line.
-		public static void Click(float x, float y) => pending = new Vector2(x, y);
+		public static void Click(float x, float y)
+		{
+			pending = new Vector2(x, y);
+			// The mouse is where it clicks (Input counts y up from the bottom of the screen).
+			Input.SetMousePosition(new Vector3(x, Screen.height - y, 0));
+		}
 		public static void Type(string text) => typed += text;
 
 		public static string[] ScreenLines()

@@ -19,7 +19,7 @@ namespace UnityEngine
 			hitInfo = new RaycastHit { distance = maxDistance };
 			Vector3 d = direction.normalized;
 			bool any = false;
-			foreach (Collider c in Engine.All<Collider>())
+			foreach (Collider c in Colliders())
 				if (c.Live && !c.isTrigger && (layerMask & (1 << c.gameObject.layer)) != 0 && c.Raycast(origin, d, ref hitInfo))
 				{
 					hitInfo.collider = c;
@@ -28,11 +28,30 @@ namespace UnityEngine
 			return any;
 		}
 
+		// The scene's colliders (active or not: callers test that), listed again each frame, when
+		// components come or go and after a reset, so a raycast need not look through every component.
+		static List<Collider> listed = new List<Collider>();
+		static (int, int, float, Component) listedAt;
+
+		static List<Collider> Colliders()
+		{
+			var now = (Time.frameCount, Engine.components.Count, Time.time, Engine.components.FirstOrDefault());
+			if (listedAt != now)
+			{
+				listed = new List<Collider>();
+				foreach (Component x in Engine.components)
+					if (x is Collider c && !c.destroyed && !c.gameObject.asset)
+						listed.Add(c);
+				listedAt = now;
+			}
+			return listed;
+		}
+
 		/// <summary>Called by the engine after each FixedUpdate pass: moves the bodies, then reports new contacts.</summary>
 		internal static void Simulate(float dt)
 		{
-			foreach (Rigidbody b in Engine.All<Rigidbody>().ToList())
-				if (b.gameObject.activeInHierarchy)
+			foreach (Component x in Engine.components)
+				if (x is Rigidbody b && !b.destroyed && b.gameObject.Live)
 					b.Step(dt);
 			Contacts();
 		}
@@ -43,10 +62,10 @@ namespace UnityEngine
 		{
 			var now = new HashSet<(Collider, Collider)>();
 			var cs = new List<(Collider c, Rigidbody r, Vector3 min, Vector3 max)>();
-			foreach (Collider c in Engine.All<Collider>().ToList())
+			foreach (Collider c in Colliders())
 				if (c.Live && c.Bounds(out Vector3 lo, out Vector3 hi))
 					cs.Add((c, c.attachedRigidbody, lo, hi));
-			var ground = Engine.All<TerrainCollider>().Where(t => t.Live && t.Data != null).ToList();
+			var ground = Colliders().OfType<TerrainCollider>().Where(t => t.Live && t.Data != null).ToList();
 			for (int i = 0; i < cs.Count; i++)
 			{
 				var a = cs[i];
