@@ -16,7 +16,6 @@ namespace UnityEngine {
 		string objName = string.Empty;
 		public HideFlags hideFlags;
 		public virtual string name { get => objName; set => objName = value; }
-		public int GetInstanceID() => id;
 		static bool Dead(Object o) => o is null || o.destroyed;
 		public static implicit operator bool(Object o) => !Dead(o);
 		public static bool operator ==(Object a, Object b) => Dead(a) || Dead(b) ? Dead(a) && Dead(b) : ReferenceEquals(a, b);
@@ -77,7 +76,6 @@ namespace UnityEngine {
 		internal bool Live => !destroyed && !asset && activeInHierarchy;
 		internal IEnumerable<GameObject> Tree() { yield return this; foreach (Transform c in transform.children.ToArray()) foreach (GameObject g in c.gameObject.Tree()) yield return g; }
 		public GameObject gameObject => this;
-		public bool activeSelf => activeField;
 		public bool activeInHierarchy => activeField && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 		public bool active { get => activeInHierarchy; set => SetActive(value); }
 		public void SetActive(bool value) {
@@ -126,9 +124,6 @@ namespace UnityEngine {
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string t) => Engine.objects.FirstOrDefault(g => g.Live && g.tag == t);
-		public static GameObject FindGameObjectWithTag(string t) => FindWithTag(t);
-		public static GameObject[] FindGameObjectsWithTag(string t) => Engine.objects.Where(g => g.Live && g.tag == t).ToArray();
 	}
 
 	public partial class Component : Object {
@@ -182,7 +177,6 @@ namespace UnityEngine {
 	}
 
 	public partial class MonoBehaviour : Behaviour {
-		public bool useGUILayout = true;
 		public Coroutine StartCoroutine(IEnumerator routine) {
 			Coroutine c = new Coroutine { routine = routine, owner = this };
 			Engine.coroutines.Add(c);
@@ -192,7 +186,6 @@ namespace UnityEngine {
 		public Coroutine StartCoroutine(string method) => StartCoroutine((IEnumerator)Engine.Method(GetType(), method, false).Invoke(this, null));
 		public void StopCoroutine(Coroutine c) { if (c != null) c.done = true; }
 		public void StopCoroutine(IEnumerator r) { foreach (Coroutine c in Engine.coroutines) if (c.routine == r) c.done = true; }
-		public void StopAllCoroutines() { foreach (Coroutine c in Engine.coroutines) if (c.owner == this) c.done = true; }
 		public static void print(object message) => Debug.Log(message);
 	}
 
@@ -212,8 +205,6 @@ namespace UnityEngine {
 			if (worldPositionStays) { position = pos; rotation = rot; }
 		}
 		public Transform root => parentField == null ? this : parentField.root;
-		public int childCount => children.Count;
-		public Transform GetChild(int i) => children[i];
 		public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 		public Transform Find(string path) {
 			Transform t = this;
@@ -223,9 +214,7 @@ namespace UnityEngine {
 			}
 			return t;
 		}
-		public Transform FindChild(string path) => Find(path);
 		public bool IsChildOf(Transform p) => this == p || (parentField != null && parentField.IsChildOf(p));
-		public void DetachChildren() { foreach (Transform c in children.ToList()) c.parent = null; }
 		public Vector3 lossyScale => parentField == null ? localScale : Vector3.Scale(parentField.lossyScale, localScale);
 		public Vector3 position {
 			get => parentField == null ? localPosition : parentField.TransformPoint(localPosition);
@@ -236,7 +225,6 @@ namespace UnityEngine {
 			set => localRotation = parentField == null ? value : Quaternion.Inverse(parentField.rotation) * value;
 		}
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 		public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
 		public Vector3 right => rotation * Vector3.right;
 		public Vector3 up => rotation * Vector3.up;
@@ -271,11 +259,6 @@ namespace UnityEngine {
 			Quaternion q = Quaternion.AngleAxis(angle, axis);
 			if (space == Space.Self) localRotation = localRotation * q; else rotation = q * rotation;
 		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle) {
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
 		public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
 		public void LookAt(Transform target, Vector3 up) => LookAt(target.position, up);
 		public void LookAt(Vector3 p) => LookAt(p, Vector3.up);
@@ -287,7 +270,6 @@ namespace UnityEngine {
 		public static int frameCount;
 		internal static bool inFixed;
 		public static float deltaTime => inFixed ? fixedDeltaTime : Engine.DeltaTime * timeScale;
-		public static float smoothDeltaTime => deltaTime;
 	}
 
 	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
@@ -297,7 +279,6 @@ namespace UnityEngine {
 		internal static bool quitting, quitCancelled, quitAgain;
 		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
-		public static bool isEditor => false;
 		public static string dataPath => AppContext.BaseDirectory.TrimEnd('/');
 		public static string persistentDataPath => Engine.Home;
 		public static string loadedLevelName => SceneManagement.SceneManager.GetActiveScene().name;
@@ -316,8 +297,6 @@ namespace UnityEngine {
 
 	public static partial class Screen {
 		public static int width = 1280, height = 720;
-		public static bool fullScreen;
-		public static float dpi = 96;
 	}
 
 	public static partial class Debug {
@@ -333,8 +312,6 @@ namespace UnityEngine {
 	public static partial class SystemInfo {
 		public static string deviceUniqueIdentifier =>
 			Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName))).ToLowerInvariant();
-		public static string operatingSystem => Environment.OSVersion.ToString();
-		public static string deviceModel => Environment.MachineName;
 	}
 
 	/// <summary>Kept in a file under $HOME and written on Save (and on quit).</summary>
@@ -366,9 +343,6 @@ namespace UnityEngine {
 		public static void SetInt(string key, int v) => Prefs[key] = v;
 		public static void SetFloat(string key, float v) => Prefs[key] = v;
 		public static void SetString(string key, string v) => Prefs[key] = v ?? string.Empty;
-		public static bool HasKey(string key) => Prefs.ContainsKey(key);
-		public static void DeleteKey(string key) => Prefs.Remove(key);
-		public static void DeleteAll() => Prefs.Clear();
 	}
 
 	public partial class TextAsset : Object {
@@ -632,7 +606,6 @@ namespace UnityEngine {
 namespace UnityEngine.SceneManagement {
 	public partial struct Scene {
 		public string name;
-		public bool IsValid() => true;
 	}
 	public static partial class SceneManager {
 		public static Scene GetActiveScene() => new Scene { name = Engine.activeScene };

@@ -21,7 +21,6 @@ namespace UnityEngine
 
 		static readonly States keys = new States(), buttons = new States();
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-		static string[] joysticks = new string[0];
 
 		public static Vector3 mousePosition { get; private set; }
 
@@ -29,9 +28,7 @@ namespace UnityEngine
 		public static void SetKey(string name, bool down) => keys.Set(name.ToLowerInvariant(), down);
 		public static void SetButton(string name, bool down) => buttons.Set(name, down);
 		public static void SetAxis(string name, float v) => axes[name] = v;
-		public static void SetMouseButton(int b, bool down) => SetKey("mouse " + b, down);
 		public static void SetMousePosition(Vector3 p) => mousePosition = p;
-		public static void SetJoysticks(params string[] names) => joysticks = names;
 
 		internal static void EndFrame()
 		{
@@ -54,15 +51,13 @@ namespace UnityEngine
 
 		// An axis the host has not set follows the button of that name, as a key-driven axis does.
 		public static float GetAxis(string name) => axes.TryGetValue(name, out float v) ? v : GetButton(name) ? 1f : 0f;
-		public static float GetAxisRaw(string name) => GetAxis(name);
 
+		// Mouse buttons are the keys "mouse 0", "mouse 1".
 		public static bool GetMouseButton(int b) => GetKey("mouse " + b);
-		public static bool GetMouseButtonDown(int b) => GetKeyDown("mouse " + b);
-		public static bool GetMouseButtonUp(int b) => GetKeyUp("mouse " + b);
 
-		public static bool anyKey => keys.held.Count > 0 || buttons.held.Count > 0;
 		public static bool anyKeyDown => keys.down.Count > 0 || buttons.down.Count > 0;
 
-		public static string[] GetJoystickNames() => (string[])joysticks.Clone();
+		// No pad is plugged in here; pad buttons still arrive as their "joystick N button M" keys.
+		public static string[] GetJoystickNames() => new string[0];
 	}
 }

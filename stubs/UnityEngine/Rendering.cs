@@ -26,7 +26,6 @@ namespace UnityEngine {
 		}
 		int Index(int x, int y) => ((y % height + height) % height) * width + (x % width + width) % width;
 		public Color GetPixel(int x, int y) => pixels[Index(x, y)];
-		public void SetPixel(int x, int y, Color c) => pixels[Index(x, y)] = c;
 		/// <summary>Unity uploads the pixels to the graphics card here; nothing is drawn, so the pixels above are all there is.</summary>
 		public void Apply() { }
 	}

@@ -50,12 +50,6 @@ namespace UnityEngine
 					H[yBase + y, xBase + x] = Mathf.Clamp01(values[y, x]);
 		}
 
-		/// <summary>Height in world units (above the terrain's base) at a grid point.</summary>
-		public float GetHeight(int x, int y)
-		{
-			return H[Math.Clamp(y, 0, res - 1), Math.Clamp(x, 0, res - 1)] * scale.y;
-		}
-
 		/// <summary>Bilinear height in world units at normalized coordinates (0..1 each).</summary>
 		public float GetInterpolatedHeight(float x, float y)
 		{
@@ -200,7 +194,6 @@ namespace UnityEngine
 
 	public partial class DetailPrototype
 	{
-		public GameObject prototype;
 		public Texture2D prototypeTexture;
 	}
 
