@@ -148,7 +148,7 @@ public class GUITimer : MonoBehaviour {
 				GUIRadar.theTime="\n"+LanguageManager.GetText("Lap Time")+"\n"+timeString;
 			}
 		}
-		if(CheckPointsControl.opponentnumber>lastCP && GUISettingss.selectionMode==2 && !onefinished && CheckPointsControl.opponentnumber<=lastCP){
+		if(CheckPointsControl.opponentnumber>lastCP && GUISettingss.selectionMode==2 && !onefinished && CheckPointsControl.currentnumber<=lastCP){
 			if(CheckPointsControl.myposition=="1St"){
 				playAgainMessage="";
 			}

@@ -150,9 +150,10 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 		yield return null;
 		Terrain theTerrain = Terrain.activeTerrain;
 		// Turning the terrain off and on again makes it pick up the new heights, trees and
-		// details.
-		theTerrain.gameObject.SetActive(false);
-		theTerrain.gameObject.SetActive(true);
+		// details. The component is turned, not its object: deactivating the object would stop
+		// the coroutines of the scripts on it, such as the host's island upload still waiting.
+		theTerrain.enabled = false;
+		theTerrain.enabled = true;
 		islandcreated = true;
 	}
 	public virtual void GenerateTerrain()

@@ -32,7 +32,9 @@ public static class Lobby
 		Dictionary<string, string> islands = new Dictionary<string, string>();
 		int islandIds = 0;
 
-		app.MapPost("/RacingRoom/aroom.php", (HttpRequest r) => room.Poll(r.Form["ajx_user"], r.Form["ajx_name"], r.Form["ajx_last"], r.Form["ajx_line"]));
+		// Forms are read asynchronously: a blocking read holds a pool thread until the body is in, and may leave the
+		// answer waiting for the pool to grow (while a test runs the game's frames on).
+		app.MapPost("/RacingRoom/aroom.php", async (HttpRequest r) => await r.ReadFormAsync() is var f ? room.Poll(f["ajx_user"], f["ajx_name"], f["ajx_last"], f["ajx_line"]) : null);
 		app.MapGet("/RacingRoom/blab.php", (string blab_name) => room.Register(blab_name));
 		app.MapGet("/RacingRoom/logout.php", (string name) => room.Leave((id, _) => int.TryParse(name, out int n) && id == n));
 		app.MapGet("/RacingRoom/login.php", (string blab_name) => room.Leave((_, n) => Room.Name(n) == Room.Name(blab_name)));
@@ -42,7 +44,7 @@ public static class Lobby
 		app.MapPost("/{game}/analytics/event.php", () => "OK");
 		// The island the host uploads, kept until the other player has downloaded it.
 		app.MapGet("/{game}/getid.php", () => { lock (islands) return (++islandIds).ToString(); });
-		app.MapPost("/{game}/addisland.php", (HttpRequest r) => { lock (islands) islands[r.Form["gameID"]] = r.Form["data"]; return "OK"; });
+		app.MapPost("/{game}/addisland.php", async (HttpRequest r) => { IFormCollection f = await r.ReadFormAsync(); lock (islands) islands[f["gameID"]] = f["data"]; return "OK"; });
 		app.MapGet("/{game}/getisland.php", (string gameID) => { lock (islands) return islands.TryGetValue(gameID, out string d) ? Results.Text(d) : Results.NotFound(); });
 		app.MapGet("/{game}/deleteisland.php", (string gameID) => { lock (islands) islands.Remove(gameID); return "OK"; });
 		app.Start();
@@ -90,15 +92,21 @@ class Room
 		}
 	}
 
-	/// <summary>Registers the name and answers the chat's start script, its eighth line giving the new id; a name already in the room is refused with one line.</summary>
+	/// <summary>
+	/// Registers the name and answers the chat's start script, its eighth line giving the new id; a name already in
+	/// the room is refused with one line. The game sends "status#name" unescaped, so the '#' starts the address's
+	/// fragment and only the status arrives: such a member joins the room, named, with its first poll.
+	/// </summary>
 	internal string Register(string name)
 	{
 		name = Clean(name ?? "");
 		lock (this)
 		{
 			Expire();
-			if (Name(name) == "" || members.Values.Any(m => Name(m.name) == Name(name))) return "taken";
-			members[++lastUser] = (name, DateTime.UtcNow);
+			bool named = name.Contains('#');
+			if (Name(name) == "" || named && members.Values.Any(m => Name(m.name) == Name(name))) return "taken";
+			if (named) members[++lastUser] = (name, DateTime.UtcNow);
+			else lastUser++;
 			return "<script type=\"text/javascript\">\najx_name='" + name + "';\najx_zone=0;\najx_last=" + lastLine
 				+ ";\najx_lbiu='000';\najx_lclr=0;\najx_room='RacingRoom';\najx_user=parseInt('" + lastUser + "');\n</script>\n";
 		}

@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
 using System.Net.Sockets;
-using System.Runtime.CompilerServices;
 using System.Threading;
-using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using Xunit;
 
@@ -16,64 +12,22 @@ using Xunit;
 /// The online lobby (job 13): the game in Settings, through its own WWW requests, against a lobby started
 /// for each test; the other player, Bob, is played by plain requests to the lobby.
 /// </summary>
-public class LobbyTests : Play, IDisposable {
-	// The game's requests go through this proxy, as http_proxy sends them in the example; no address, no proxy.
-	static readonly WebProxy proxy = new WebProxy();
-	[ModuleInitializer] internal static void RouteTheGame() => HttpClient.DefaultProxy = proxy;
-
-	readonly WebApplication lobby = Lobby.Start();
-	readonly HttpClient bob = new HttpClient();
-	readonly string room;
-	string bobId;
-
-	public LobbyTests() {
-		room = lobby.Urls.First() + "/RacingRoom/";
-		proxy.Address = new Uri(lobby.Urls.First());
-		GUIQuabetix.loggedin = GUIQuabetix.allTests = false;
-		GUIQuabetix.lastID = "0";
-		GUIQuabetix.opponent = string.Empty;
-		GUINavegation.gamestate = "RESTART";
-		GUINavegation.showchat = false;
-	}
-
-	public new void Dispose() {
-		Network.Disconnect();
-		proxy.Address = null;
-		lobby.StopAsync().Wait();
-		base.Dispose();
-	}
-
+public class LobbyTests : OnlinePlay {
 	/// <summary>Runs frames, about a millisecond apart so that the lobby's answers come within game time, until done (10 s at most).</summary>
 	static void Until(Func<bool> done) {
 		for (Stopwatch clock = Stopwatch.StartNew(); !done() && clock.ElapsedMilliseconds < 10000; Thread.Sleep(1)) Engine.Frame();
 		Assert.True(done());
 	}
 
-	string Ask(string path, Dictionary<string, string> form = null) {
-		using HttpResponseMessage r = bob.Send(new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, room + path) { Content = form == null ? null : new FormUrlEncodedContent(form) });
-		return new StreamReader(r.Content.ReadAsStream()).ReadToEnd();
-	}
-
-	/// <summary>Bob polls the room (all its lines) and posts a line if given one.</summary>
-	string Bob(string line = "") {
-		bobId ??= Ask("blab.php?blab_name=available%23Bob").Split('\n')[7].Split('\'')[1];
-		return Ask("aroom.php", new Dictionary<string, string> { ["ajx_user"] = bobId, ["ajx_name"] = "available#Bob", ["ajx_last"] = "0", ["ajx_line"] = line });
-	}
-
 	/// <summary>Who is in the room, as Bob sees it.</summary>
 	string Room() => Bob().Split('^')[2];
-
-	static string Me => GUIQuabetix.username;
 
 	static void Shows(string control) => Assert.Contains(Screen(), l => l.StartsWith(control));
 
 	/// <summary>Settings, Online, then the check-and-login button, until the room lists the player.</summary>
 	void LogIn() {
 		Bob();
-		Engine.LoadScene("Settings");
-		Engine.Run(0.1f);
-		Click(930, 370); // Online
-		Click(680, 410); // check the network and log in
+		StartLogIn();
 		Engine.Frame();
 		Shows("Label [240,560,800,200] \"" + Text(0, "GUIQuabetixCheckingNetwork"));
 		Until(() => GUIQuabetix.loggedin && GUIQuabetix.friendslist.Length == 2);
