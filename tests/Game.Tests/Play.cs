@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using Xunit;
@@ -44,7 +45,12 @@ public abstract class Play : IDisposable {
 public abstract class OnlinePlay : Play, IDisposable {
 	// The game's requests go through this proxy; no address, no proxy.
 	protected static readonly WebProxy proxy = new WebProxy();
-	[ModuleInitializer] internal static void RouteTheGame() => HttpClient.DefaultProxy = proxy;
+	// The frames run on the test's thread while the game's requests and the lobby's answers take pool threads: with
+	// the few the pool starts with on a small machine, an answer could wait for it to grow, game seconds late.
+	[ModuleInitializer] internal static void RouteTheGame() {
+		HttpClient.DefaultProxy = proxy;
+		ThreadPool.SetMinThreads(16, 16);
+	}
 
 	protected readonly WebApplication lobby = Lobby.Start();
 	readonly HttpClient bob = new HttpClient();
@@ -61,7 +67,7 @@ public abstract class OnlinePlay : Play, IDisposable {
 		Network.Disconnect();
 		Offline();
 		proxy.Address = null;
-		lobby.StopAsync().Wait();
+		lobby.DisposeAsync().AsTask().Wait();
 		base.Dispose();
 	}
 
