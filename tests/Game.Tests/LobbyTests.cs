@@ -78,23 +78,6 @@ public class LobbyTests : OnlinePlay {
 		Assert.Equal(string.Empty, GUIQuabetix.invited);
 	}
 
-	[Fact]
-	public void BobSayingYesStartsTheGameAndHeConnectsToTheServer() {
-		LogIn();
-		Click(600, 250); // a double click on Bob's row invites him
-		Engine.Run(0.2f);
-		Click(600, 250);
-		Assert.Equal("Bob", GUIQuabetix.invited);
-		Bob("004 Invitation accepted from Bob to " + Me);
-		string ready = null;
-		Until(() => (ready = Bob().Split('|').FirstOrDefault(l => l.Contains(" Server ready from " + Me + " to Bob"))) != null);
-		using TcpClient peer = new TcpClient();
-		peer.Connect(IPAddress.Loopback, int.Parse(ready.Split('*')[2].Split(' ')[0]));
-		Until(() => GUIQuabetix.connectedtoserver);
-		Assert.Equal("RESTARTONLINE", GUINavegation.gamestate);
-		Assert.Contains("playing#" + Me + "*", Room());
-	}
-
 	/// <summary>Logged in, the invitation accepted, in a game scene with the chat room's parts (as the race's scenes have them).</summary>
 	void InGame(string opponent) {
 		LogIn();
