@@ -32,8 +32,7 @@ public static class Lobby
 		Dictionary<string, string> islands = new Dictionary<string, string>();
 		int islandIds = 0;
 
-		// Forms are read asynchronously: a blocking read holds a pool thread until the body is in, and may leave the
-		// answer waiting for the pool to grow (while a test runs the game's frames on).
+		// Forms are read asynchronously: a blocking read would hold a pool thread until the body is in.
 		app.MapPost("/RacingRoom/aroom.php", async (HttpRequest r) => await r.ReadFormAsync() is var f ? room.Poll(f["ajx_user"], f["ajx_name"], f["ajx_last"], f["ajx_line"]) : null);
 		app.MapGet("/RacingRoom/blab.php", (string blab_name) => room.Register(blab_name));
 		app.MapGet("/RacingRoom/logout.php", (string name) => room.Leave((id, _) => int.TryParse(name, out int n) && id == n));
