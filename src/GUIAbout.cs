@@ -1,5 +1,3 @@
-using System.Security.Cryptography;
-using System.Text;
 using UnityEngine;
 
 /// <summary>
@@ -32,20 +30,11 @@ public class GUIAbout : MonoBehaviour
 	public static string themaddress = "http://www.game-site.example/" + PlayIntroSound.gameNameURL + "/machine/check.php";
 
 	/// <summary>
-	/// The key code that belongs to an email for a product ("Subscription", "PayPerPlay" or the
-	/// game's key name): SHA-256 of the trimmed lower-case email and the product, the first ten
-	/// bytes as upper-case hex in five groups of four joined by '-'. The callers only compare it
-	/// with the code the player typed.
+	/// Key codes are made by the game site where the keys are sold; none is made here, so this returns
+	/// null, which no typed or stored code equals.
 	/// </summary>
 	public static string generatePassword(string email, string product)
 	{
-		byte[] hash = SHA256.HashData(Encoding.UTF8.GetBytes(email.Trim().ToLowerInvariant() + "|" + product));
-		StringBuilder key = new StringBuilder();
-		for (int i = 0; i < 10; i++)
-		{
-			if (i > 0 && i % 2 == 0) key.Append('-');
-			key.Append(hash[i].ToString("X2"));
-		}
-		return key.ToString();
+		return null;
 	}
 }
