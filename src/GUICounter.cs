@@ -530,7 +530,8 @@ public class GUINavegation : MonoBehaviour
         PlayerPrefs.SetInt("Mode", GUISettingss.selectionMode);
         PlayerPrefs.SetInt("Car", GUISettingss.selectCar);
         PlayerPrefs.SetString("Username", GUIQuabetix.username);
-        PlayerPrefs.SetString("Password", GUIQuabetix.password);
+        // The password is never kept on disk; a copy an older version saved is removed.
+        PlayerPrefs.DeleteKey("Password");
         PlayerPrefs.SetInt("ShowSettings", !GUISettingss.showsettings ? 0 : 1);
         PlayerPrefs.SetInt("Music", !GUISettingss.music ? 0 : 1);
         PlayerPrefs.SetInt("Randomizer", !GUISettingss.newisland ? 0 : 1);

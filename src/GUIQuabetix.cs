@@ -325,7 +325,7 @@ public class GUIQuabetix : MonoBehaviour
 			formLogin.AddField("req_username", username);
 			formLogin.AddField("req_password", password);
 			
-			WWW loginW=new WWW("http://lobby.example/forum/GameLogin.php",formLogin);
+			WWW loginW=new WWW("https://lobby.example/forum/GameLogin.php",formLogin);
 			errorstring=LanguageManager.GetText("ConnectingPleaseWait");
 			yield return loginW;
 			if (!string.IsNullOrEmpty(loginW.error))
@@ -355,6 +355,7 @@ public class GUIQuabetix : MonoBehaviour
 				if (!string.IsNullOrEmpty(hs_post_html.error))
 				{
 					errorstring="Error: "+hs_post_html.error;
+					GUISettingss.disabled=false;
 					loggedin=false;
 					StartCoroutine(FadeMessage());
 					yield break;
@@ -373,7 +374,7 @@ public class GUIQuabetix : MonoBehaviour
 						for (int i=0; i<names.Count;i++)
 						{
 							string uu=(names[i]);
-							if (uu.IndexOf(username)>-1)
+							if (uu.Substring(uu.IndexOf("#")+1)==username)
 							connected=true;
 						}
 					}
@@ -418,7 +419,7 @@ public class GUIQuabetix : MonoBehaviour
 					{
 						for (int i=0; i<names.Count;i++)
 						{
-							if ((names[i] as string).IndexOf(username)>-1)
+							if ((names[i] as string).Substring((names[i] as string).IndexOf("#")+1)==username)
 							connected=true;
 						}
 					}
@@ -430,7 +431,7 @@ public class GUIQuabetix : MonoBehaviour
 
 		if (!connected)
 		{
-		WWW hs_post = new WWW(servername+"blab.php?blab_name="+status+username);
+		WWW hs_post = new WWW(servername+"blab.php?blab_name="+Uri.EscapeDataString(status+username));
 		yield return hs_post;
 		
 			if(!string.IsNullOrEmpty(hs_post.error))
@@ -475,7 +476,7 @@ public class GUIQuabetix : MonoBehaviour
 	public IEnumerator Beacon ()
 	{
 		while(loggedin && SceneManager.GetActiveScene().name=="Settings"){
-			StartCoroutine(Beam());
+			yield return StartCoroutine(Beam());
 			yield return new WaitForSeconds(2);
 		}
 	}
@@ -635,14 +636,14 @@ public class GUIQuabetix : MonoBehaviour
 				if(invited==senderName && lastdata.Substring(0,3)==protocol && summary[1]!=GUISettingss.selectionGame.ToString() && lastdata.IndexOf("invitation to "+username)>-1)
 				{
 					errorstring=invited+" "+LanguageManager.GetText("InvitationDifferentGame");
-					StartCoroutine(SendMsg(protocol+" "+" Invitation denied from "+username+" to "+senderName));
+					StartCoroutine(SendMsg(protocol+" Invitation denied from "+username+" to "+senderName));
 					invited="";
 					StartCoroutine(FadeMessage());
 				}
 				if (invited!=senderName && invited!="" || invitedby!=senderName && invitedby!="")
 				{
 					if(lastdata.Substring(0,3)==protocol && lastdata.IndexOf("invitation to "+username)>-1)
-					StartCoroutine(SendMsg(protocol+" "+" Invitation denied from "+username+" to "+senderName));
+					StartCoroutine(SendMsg(protocol+" Invitation denied from "+username+" to "+senderName));
 				}
 				if(lastdata.Substring(0,3)!=protocol && lastdata.IndexOf("invitation to "+username)>-1)
 				{
@@ -812,7 +813,7 @@ public class GUIQuabetix : MonoBehaviour
 		ConnectionTesterStatus natCapableB=Network.TestConnectionNAT();
 		while(natCapableB == ConnectionTesterStatus.Undetermined)
 		{
-			natCapableB=Network.TestConnection();
+			natCapableB=Network.TestConnectionNAT();
 			yield return null;
 		}
 		switch (natCapableB)

@@ -27,9 +27,8 @@ public class GUIQuabetixGame : MonoBehaviour
     {
         while (GUIQuabetix.loggedin)
         {
-            // Beam is started but not awaited, so a slow request can overlap the next poll. Each
-            // one overwrites lastID when it finishes.
-            StartCoroutine(Beam());
+            // Each poll ends before the next starts, so lastID only moves on.
+            yield return StartCoroutine(Beam());
             yield return new WaitForSeconds(2);
         }
     }
@@ -96,7 +95,7 @@ public class GUIQuabetixGame : MonoBehaviour
                 // Any poll that finds the opponent resets the count. Logout starts on the fourth
                 // miss in a row, about eight seconds at one poll every two seconds.
                 disconncounter++;
-                if (disconncounter > 3) // three succssive checks AROOM shows no opponent
+                if (disconncounter == 4) // three succssive checks AROOM shows no opponent
                 {
                     GUINavegation.chatLog = GUINavegation.chatLog + "\n" + GUIQuabetix.opponent + " is not online. Disconnecting...";
                     GUINavegation.showchat = true;
@@ -178,7 +177,7 @@ public class GUIQuabetixGame : MonoBehaviour
 
     public virtual IEnumerator Logout()
     {
-        WWW hs_out = new WWW(GUIQuabetix.servername + "login.php?blab_name=" + GUIQuabetix.username);
+        WWW hs_out = new WWW(GUIQuabetix.servername + "login.php?blab_name=" + Uri.EscapeDataString(GUIQuabetix.username));
         yield return hs_out;
         if (!string.IsNullOrEmpty(hs_out.error)) print("Error: " + hs_out.error);
         // These flags are cleared even when the request failed, so Beacon still ends after its

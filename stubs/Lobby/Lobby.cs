@@ -92,9 +92,8 @@ class Room
 	}
 
 	/// <summary>
-	/// Registers the name and answers the chat's start script, its eighth line giving the new id; a name already in
-	/// the room is refused with one line. The game sends "status#name" unescaped, so the '#' starts the address's
-	/// fragment and only the status arrives: such a member joins the room, named, with its first poll.
+	/// Registers the name ("status#name") and answers the chat's start script, its eighth line giving the new id; a
+	/// name already in the room is refused with one line.
 	/// </summary>
 	internal string Register(string name)
 	{
@@ -102,10 +101,8 @@ class Room
 		lock (this)
 		{
 			Expire();
-			bool named = name.Contains('#');
-			if (Name(name) == "" || named && members.Values.Any(m => Name(m.name) == Name(name))) return "taken";
-			if (named) members[++lastUser] = (name, DateTime.UtcNow);
-			else lastUser++;
+			if (Name(name) == "" || members.Values.Any(m => Name(m.name) == Name(name))) return "taken";
+			members[++lastUser] = (name, DateTime.UtcNow);
 			return "<script type=\"text/javascript\">\najx_name='" + name + "';\najx_zone=0;\najx_last=" + lastLine
 				+ ";\najx_lbiu='000';\najx_lclr=0;\najx_room='RacingRoom';\najx_user=parseInt('" + lastUser + "');\n</script>\n";
 		}

@@ -343,6 +343,7 @@ namespace UnityEngine {
 		public static void SetInt(string key, int v) => Prefs[key] = v;
 		public static void SetFloat(string key, float v) => Prefs[key] = v;
 		public static void SetString(string key, string v) => Prefs[key] = v ?? string.Empty;
+		public static void DeleteKey(string key) => Prefs.Remove(key);
 	}
 
 	public partial class TextAsset : Object {

@@ -61,7 +61,7 @@ public class LobbyTests : OnlinePlay {
 	}
 
 	[Fact]
-	public void AnInvitationBobLeavesUnansweredIsWithdrawnAfterThirtySecondsAndARefusalIsTold() {
+	public void AnInvitationBobLeavesUnansweredIsWithdrawnAfterThirtySecondsAndRefusalsAreTold() {
 		LogIn();
 		Click(600, 250); // Bob's row
 		Click(600, 490); // Invite
@@ -76,6 +76,12 @@ public class LobbyTests : OnlinePlay {
 		Bob("004 Invitation denied from Bob to " + Me);
 		Until(() => GUIQuabetix.errorstring == "Bob did not accept your invitation.");
 		Assert.Equal(string.Empty, GUIQuabetix.invited);
+
+		Engine.Run(3); // invitations crossing, Bob's for another game: the player refuses it as Bob reads refusals
+		Click(600, 490);
+		Bob("004 " + (GUISettingss.selectionGame + 1) % 6 + " False invitation to " + Me + " withpublicip 127.0.0.1 andlocalip 127.0.0.1 natstatus D");
+		Until(() => Bob().Contains("*004 Invitation denied from " + Me + " to Bob"));
+		Assert.Equal("Bob " + Text(0, "InvitationDifferentGame"), GUIQuabetix.errorstring);
 	}
 
 	/// <summary>Logged in, the invitation accepted, in a game scene with the chat room's parts (as the race's scenes have them).</summary>

@@ -18,7 +18,7 @@ public class MenuTests : Play, IDisposable {
 		(GUISettingss.selectIsland, GUISettingss.selectTrack, GUISettingss.selectCar, GUISettingss.selectedColor, GUISettingss.selectionMode) = (1, 2, 1, 8, 0);
 		GUISettingss.music = GUISettingss.newisland = GUIQuabetix.server = true;
 		GUISettingss.countercourse = GUISettingss.proracer = GUINavegation.loading = GUIQuabetix.loggedin = GUIQuabetix.hidesome = false;
-		GUIQuabetix.invited = GUIQuabetix.invitedby = "";
+		GUIQuabetix.invited = GUIQuabetix.invitedby = GUIQuabetix.password = "";
 		GUINavegation.gamestate = "RESTART";
 	}
 
@@ -161,13 +161,15 @@ public class MenuTests : Play, IDisposable {
 	}
 
 	[Fact]
-	public void QuittingSavesThePrefs() {
+	public void QuittingSavesThePrefsButNoPassword() {
 		OpenSettings();
+		GUIQuabetix.password = "secret"; // as typed for a login
 		Click(1100, 300); // music off
 		Application.Quit();
 		Assert.True(Engine.Quitted);
 		Engine.Reset();
 		Assert.Equal(0, PlayerPrefs.GetInt("Music", 1));
+		Assert.DoesNotContain("secret", File.ReadAllText(Path.Combine(Home, ".game-prefs")));
 	}
 
 	[Fact]
