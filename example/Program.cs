@@ -12,7 +12,7 @@ public static class Program {
 		Engine.LoadScene("Splash");
 		string line;
 		while (!Engine.Quitted && (line = Console.ReadLine()) != null) Host.Execute(line, Console.Out);
-		if (!Engine.Quitted) Application.Quit();
+		if (!Engine.Quitted) Host.Execute("quit", Console.Out);
 	}
 }
 
@@ -53,7 +53,7 @@ public static class Host {
 				foreach (string s in GUI.ScreenLines()) output.WriteLine(s);
 				break;
 			case "show": Show(arg, output); break;
-			case "quit": Application.Quit(); break;
+			case "quit": Application.Quit(); Engine.Run(0.1f); break; // a quit the game asks for again comes with the frame
 			default: output.WriteLine("unknown command " + w[0]); break;
 		}
 	}

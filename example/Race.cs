@@ -254,8 +254,6 @@ public static class Race {
 			c.highSpeed = 40; c.maxMotorSpeed = s.top; c.maxAcceleration = s.accel; c.maxTorque = s.torque; c.minTorque = 40; c.motorDrag = 0.5f;
 			c.maxSteeringAngle = s.steer; c.minSteeringAngleRoad = 6; c.minSteeringAngleOffRoad = 9;
 			c.wheelFL = w4[0]; c.wheelFR = w4[1]; c.wheelBL = w4[2]; c.wheelBR = w4[3];
-			c.massRatios = new float[21];
-			for (int i = 0; i < 21; i++) c.massRatios[i] = Mathf.Min(1, 0.5f + i * 0.125f);
 		});
 		GameObject body = Make("Carroceria", car.transform);
 		Texture2D paint = CarSpawnPrefab.carTextures?[kind] ?? Tex("car" + kind);

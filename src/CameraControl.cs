@@ -177,8 +177,10 @@ public class CameraControl : MonoBehaviour
 			else
 				distance = Mathf.Lerp(distance, 5.0f, rotationDamping * Time.deltaTime);
 			
-            //Calculate the current rotation angles
-			wantedRotationAngle = Quaternion.LookRotation(target.GetComponent<Rigidbody>().velocity).eulerAngles.y;
+            //Calculate the current rotation angles: along the car's way, or behind it while it does not move across the ground
+			Vector3 wayOnGround = target.GetComponent<Rigidbody>().velocity;
+			wayOnGround.y = 0;
+			wantedRotationAngle = wayOnGround.sqrMagnitude > 0.01f ? Quaternion.LookRotation(wayOnGround).eulerAngles.y : target.eulerAngles.y;
             wantedRotationAngle += Input.GetAxis ("Steering") * turnFromInput;
             
             wantedHeight = target.position.y + height;

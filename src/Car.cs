@@ -238,9 +238,9 @@ public class Car : MonoBehaviour
 			tmpMotorSpeed = motorSpeed ;
 			tmpRPM = Mathf.Abs(tmpMotorSpeed * 0.16f);
 			// The index is the whole part of |motorSpeed| × 0.16. For example, motorSpeed 20 gives
-			// 3.2, which becomes index 3.
+			// 3.2, which becomes index 3; past the array's end the last ratio holds.
 			tmpMassRatio = Mathf.FloorToInt(tmpRPM);
-			if(tmpMassRatio > 20)tmpMassRatio = 20;
+			if(tmpMassRatio > massRatios.Length - 1)tmpMassRatio = massRatios.Length - 1;
 				
 			brakeValue = brakeInput;
 		
@@ -417,7 +417,7 @@ public class Car : MonoBehaviour
 		// Check if car is flying (used by underwater effects)
 		if(!AIDriven && !scriptWheelFL.collision && !scriptWheelFR.collision && !scriptWheelBL.collision && !scriptWheelBR.collision)
 			UnderwaterEffects.carflying = true;
-		else
+		else if(!AIDriven)
 			UnderwaterEffects.carflying = false;
 		
 

@@ -263,6 +263,9 @@ public class GUINavegation : MonoBehaviour
 
     private int maxheight;
 
+    // Set once a quit has been cancelled for the save, so the quit that follows goes through.
+    private bool quitsaved;
+
     [NonSerialized]
     public static bool gologout;
 
@@ -512,7 +515,9 @@ public class GUINavegation : MonoBehaviour
     public void OnApplicationQuit()
     {
         // The quit is cancelled first so that SavePrefs(true) can log and save before calling
-        // Application.Quit itself.
+        // Application.Quit itself, which sends this message again and is let through.
+        if (quitsaved) return;
+        quitsaved = true;
         Application.CancelQuit();
         StartCoroutine(Analytiks.LogEvent("Quit Game"));
         SavePrefs(true);

@@ -24,7 +24,7 @@ public class GUIRadar : MonoBehaviour
     [System.NonSerialized]
     public static string theTime;
 
-    public GUIRadar()
+    public virtual void Awake()
     {
         yradar = Screen.height - 50;
     }

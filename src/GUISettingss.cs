@@ -342,8 +342,8 @@ public class GUISettingss :MonoBehaviour {
         if (selectIsland!=0) GUI.enabled=true;
         if (hideoptions) GUI.enabled=true;
         
-        prevMode=selectionMode;
         if (selectionMode!=2 && selectionMode!=prevMode) GUINavegation.gamestate="RESTART";
+        prevMode=selectionMode;
 
         GUI.skin = skinrest;
         if (PlayIntroSound.publmayorversion!=PlayIntroSound.mayorversion && !GUIAbout.unibill && !PlayIntroSound.isMobile){

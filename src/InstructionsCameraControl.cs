@@ -67,10 +67,10 @@ public class InstructionsCameraControl : MonoBehaviour
 	
 	static public float ClampAngle(float angle, float min, float max)
 	{
-		// Wraps by at most one turn before clamping, e.g. 370 becomes 10.
-		if (angle < -360)
+		// Wraps into -180..180 before clamping, e.g. 370 becomes 10 and 350 becomes -10.
+		if (angle < -180)
 			angle += 360;
-		if (angle > 360)
+		if (angle > 180)
 			angle -= 360;
 		return Mathf.Clamp (angle, min, max);
 	}

@@ -217,7 +217,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 					ran = UnityEngine.Random.Range(-step * variation, step * variation);
 					// Edge points are skipped because their neighbours half a step away would lie
 					// outside the grid.
-					if (p > half && p < width - half && q > half && q < height - half)
+					if (p >= half && p < width - half && q >= half && q < height - half)
 					{
 						heights[p, q] = ((heights[p, (int)(q - half)] + heights[p, (int)(q + half)] + heights[(int)(p + half), q] + heights[(int)(p - half), q]) / 4) + ran;
 					}
@@ -567,7 +567,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 	}
 	public virtual string GetPath()
 	{
-		string path = null;
+		string path = Application.persistentDataPath;
 		if (Application.platform == RuntimePlatform.OSXEditor)
 		{
 			path = (Application.dataPath.Substring(0, Application.dataPath.Length - 7) + "/Saved");
@@ -614,8 +614,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 			path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Library/Caches") + "/IslandRacer/Track";
 			Directory.CreateDirectory(path);
 		}
-		// On platforms not listed above, path is still null here and the file name is joined to an
-		// empty prefix.
+		// On platforms not listed above, the file goes in the persistent data folder.
 		path = path + c + "Randomized.bkn";
 		return path;
 	}
@@ -748,6 +747,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 					yield return new WaitForSeconds((float)2);
 				}
 				SceneManager.LoadScene("Settings");
+				yield break;
 			}
 			i++;
 		}
@@ -775,6 +775,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 					yield return new WaitForSeconds((float)2);
 				}
 				SceneManager.LoadScene("Settings");
+				yield break;
 			}
 			i++;
 		}
@@ -800,6 +801,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 					yield return new WaitForSeconds((float)2);
 				}
 				SceneManager.LoadScene("Settings");
+				yield break;
 			}
 			i++;
 		}

@@ -59,6 +59,7 @@ public class OneFaceReflection : MonoBehaviour
 			}
 			if (switchsize)
 			{
+				UnityEngine.Object.DestroyImmediate(rtex);
 				rtex = new RenderTexture(cubemapSize, cubemapSize, 16);
 				rtex.isPowerOfTwo = true;
 				rtex.isCubemap = true;
@@ -132,7 +133,7 @@ public class OneFaceReflection : MonoBehaviour
 	public virtual void OnDisable()
 	{
 		UnityEngine.Object.DestroyImmediate(tbox);
-		UnityEngine.Object.DestroyImmediate(cam);
+		if ((bool)cam) UnityEngine.Object.DestroyImmediate(cam.gameObject);
 		UnityEngine.Object.DestroyImmediate(rtex);
 	}
 }

@@ -282,7 +282,7 @@ public class PlayIntroSound : MonoBehaviour {
 		if (!GetComponent<AudioSource>().isPlaying && allchecks && LanguageManager.allDone) {
 			Destroy(gameObject);
 			if (GUISettingss.showsettings) SceneManager.LoadScene("Settings");
-			if (appStore == AppStore.TresDm && !GUIAbout.unlocked) SceneManager.LoadScene("About"); else SceneManager.LoadScene(GUISettingss.Game[GUISettingss.selectionGame]);
+			if (appStore == AppStore.TresDm && !GUIAbout.unlocked) SceneManager.LoadScene("About"); else if (!GUISettingss.showsettings) SceneManager.LoadScene(GUISettingss.Game[GUISettingss.selectionGame]);
 		}
 		if (Time.time > (15 * Time.timeScale)) {
 			if (!GUIAbout.unlocked && theemail.Length > 6) {

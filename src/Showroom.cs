@@ -152,6 +152,8 @@ public class Showroom : MonoBehaviour
             // Indices 0 to 7 pick from theColors; 8 or more restores the original copy.
             if(GUISettingss.selectedColor < 8)
             {            
+                // The paint is blended onto the original copy, not onto the previous colour.
+                carTextures[GUISettingss.selectCar].SetPixels(mainSprayText[GUISettingss.selectCar].GetPixels(0),0);
                 ModifyTexture(carTextures[GUISettingss.selectCar],masks[GUISettingss.selectCar],theColors[GUISettingss.selectedColor]);
             }
             else

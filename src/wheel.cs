@@ -110,7 +110,7 @@ public class Wheel : MonoBehaviour {
 			ChangeParticleColor(MaterialSwap.browncolor);
 		}
 		
-		splash.GetComponent<ParticleAnimator>().doesAnimateColor = false;
+		if(splash) splash.GetComponent<ParticleAnimator>().doesAnimateColor = false;
 		
 	}//end function	
 

@@ -285,13 +285,16 @@ namespace UnityEngine {
 		public static void LoadLevel(string name) => SceneManagement.SceneManager.LoadScene(name);
 		public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
 		public static void CancelQuit() => quitCancelled = true;
-		/// <summary>Sends OnApplicationQuit; a script may cancel and quit again itself. Prefs are saved on quit.</summary>
+		/// <summary>
+		/// Sends OnApplicationQuit; a script may cancel and quit again itself. A quit asked for while the message
+		/// goes round is taken at the end of the frame, and sends it again. Prefs are saved on quit.
+		/// </summary>
 		public static void Quit() {
 			if (quitting) { quitAgain = true; return; }
 			quitting = true; quitCancelled = quitAgain = false;
 			foreach (Component c in Engine.components.ToList()) if (c is MonoBehaviour && c.gameObject.Live) Engine.Call(c, "OnApplicationQuit", null, false);
 			quitting = false;
-			if (!quitCancelled || quitAgain) { PlayerPrefs.Save(); Engine.quitted = true; }
+			if (!quitCancelled) { PlayerPrefs.Save(); Engine.quitted = true; quitAgain = false; }
 		}
 	}
 
@@ -393,7 +396,7 @@ namespace UnityEngine {
 		/// <summary>Forgets every object and all engine state, for a fresh start (tests).</summary>
 		public static void Reset() {
 			objects.Clear(); components.Clear(); coroutines.Clear(); destroyQueue.Clear(); startQueue.Clear();
-			activeScene = string.Empty; pendingScene = null; quitted = false; building = false;
+			activeScene = string.Empty; pendingScene = null; quitted = Application.quitAgain = false; building = false;
 			Time.time = Time.fixedTime = Time.timeSinceLevelLoad = 0; Time.frameCount = 0; fixedAccumulator = levelLoadTime = 0;
 			PlayerPrefs.Reset();
 		}
@@ -438,6 +441,7 @@ namespace UnityEngine {
 			Input.EndFrame();
 			foreach (var d in destroyQueue.ToList()) if (d.at <= Time.time) { destroyQueue.Remove(d); DestroyNow(d.obj); }
 			if (pendingScene != null) { string s = pendingScene; pendingScene = null; LoadScene(s); }
+			if (Application.quitAgain) { Application.quitAgain = false; Application.Quit(); }
 		}
 
 		/// <summary>Runs frames for the given game seconds (or until quit).</summary>

@@ -19,6 +19,7 @@ public class IslandTests : Play, IDisposable {
 
 	void IDisposable.Dispose() {
 		GUISettingss.newisland = true;
+		Application.platform = RuntimePlatform.LinuxPlayer;
 		Dispose();
 	}
 
@@ -113,10 +114,12 @@ public class IslandTests : Play, IDisposable {
 
 	[Fact]
 	public void WithNewIslandOffTheSavedIslandIsBuiltAgain() {
+		Application.platform = RuntimePlatform.LinuxEditor; // a platform the save path names no folder for
 		// No save yet: a new island is made and saved instead.
 		GUISettingss.newisland = false;
 		Build();
 		Assert.True(GUISettingss.newisland);
+		Assert.StartsWith(Home, island.GetPath());
 		float[] xs = island.waypointx, ys = island.waypointy;
 		float[,] heights = Heights();
 		Vector3 wp = GameObject.Find("WP100").transform.position, cp = GameObject.Find("CP3").transform.position;

@@ -39,6 +39,11 @@ public class MenuTests : Play, IDisposable {
 		Engine.Run(4f);
 		Assert.Equal("Tropical Off-Road", Engine.ActiveScene);
 		Assert.False(GUIAbout.unlocked);
+
+		PlayerPrefs.SetInt("Game", 1); // a randomized island: the splash opens Settings
+		Engine.LoadScene("Splash");
+		Engine.Run(5.5f);
+		Assert.Equal("Settings", Engine.ActiveScene);
 	}
 
 	[Fact]
@@ -86,7 +91,8 @@ public class MenuTests : Play, IDisposable {
 	[Fact]
 	public void TheShowroomShowsTheChosenCarInItsColour() {
 		OpenSettings();
-		Texture2D touring = GameObject.Find("Showroom").GetComponent<Showroom>().carTextures[1];
+		Showroom showroom = GameObject.Find("Showroom").GetComponent<Showroom>();
+		Texture2D touring = showroom.carTextures[1];
 		Color original = touring.GetPixel(0, 1023), kept = touring.GetPixel(0, 0); // the mask takes the paint on the upper half
 		Assert.NotNull(GameObject.Find("Touring"));
 		Assert.Null(GameObject.Find("Muscle"));
@@ -106,6 +112,15 @@ public class MenuTests : Play, IDisposable {
 		Engine.Frame();
 		AudioSource[] sounds = GameObject.Find("Showroom").GetComponentsInChildren<AudioSource>();
 		Assert.All(sounds, s => Assert.Equal(0, s.volume));
+
+		Color[] mask = showroom.masks[1].GetPixels(0);
+		mask[1023 * 1024 + 1] = new Color(0.5f, 0.5f, 0.5f); // half paint, half original
+		showroom.masks[1].SetPixels(mask, 0);
+		Color half = touring.GetPixel(1, 1023);
+		Click(100, 490); // red
+		Click(100, 490); // then blue
+		Engine.Frame();
+		Assert.Equal((half.r * 0.5f, half.b * 0.5f + 0.5f), (touring.GetPixel(1, 1023).r, touring.GetPixel(1, 1023).b));
 	}
 
 	[Fact]
@@ -165,7 +180,7 @@ public class MenuTests : Play, IDisposable {
 		OpenSettings();
 		GUIQuabetix.password = "secret"; // as typed for a login
 		Click(1100, 300); // music off
-		Application.Quit();
+		Host.Execute("quit", TextWriter.Null);
 		Assert.True(Engine.Quitted);
 		Engine.Reset();
 		Assert.Equal(0, PlayerPrefs.GetInt("Music", 1));
@@ -175,7 +190,9 @@ public class MenuTests : Play, IDisposable {
 	[Fact]
 	public void InstructionsArrowsKeysCameraAndLetters() {
 		Engine.LoadScene("Instructions");
+		GameObject.Find("Main Camera").transform.rotation = Quaternion.Euler(-5, -5, 0); // placed tilted up and turned left
 		Engine.Frame();
+		Assert.Equal((-5f, -5f), (Mathf.Round(Mathf.DeltaAngle(0, InstructionsCameraControl.y)), Mathf.Round(Mathf.DeltaAngle(0, InstructionsCameraControl.x))));
 		Transform cylinder = GameObject.Find("Cylinder").transform;
 		Mouse("ScrollRight");
 		Engine.Run(2.1f);
@@ -205,8 +222,9 @@ public class MenuTests : Play, IDisposable {
 	}
 
 	[Fact]
-	public void ModeGridsActAsOneRadioGroup() {
+	public void ModeGridsActAsOneRadioGroupAndAnOfflineModeRestartsTheGame() {
 		OpenSettings();
+		GUINavegation.gamestate = "FINISHED"; // as an online game leaves it
 		foreach ((int y, int mode) in new[] { (370, 2), (310, 1), (250, 0) }) {
 			Click(930, y);
 			Engine.Frame();
@@ -214,6 +232,7 @@ public class MenuTests : Play, IDisposable {
 			Assert.Equal(new[] { 220 + 60 * mode }, Screen().Where(l => l.StartsWith("SelectionGrid [870,") && l.Contains("selected"))
 				.Select(l => int.Parse(l.Split(',')[1])));
 		}
+		Assert.Equal("RESTART", GUINavegation.gamestate);
 	}
 
 	[Fact]

@@ -152,6 +152,7 @@ public class RaceTests : Play, IDisposable {
 		Transform camera = GameObject.Find("Camera").transform;
 		Assert.True((camera.position - car.transform.position).magnitude < 10);
 		Assert.True(camera.position.y > car.transform.position.y);
+		Assert.InRange(Mathf.DeltaAngle(camera.eulerAngles.y, car.transform.eulerAngles.y), -2f, 2f); // behind it as it settles at the spawn
 		foreach (string view in new[] { "Camera2", "Camera3" }) {
 			Host("button Camera");
 			Assert.Equal(car.transform.Find(view).position, camera.position);
