@@ -110,7 +110,7 @@ public class MenuTests : Play, IDisposable {
 		Assert.Equal(original, touring.GetPixel(0, 1023));
 		Click(1100, 300); // music off
 		Engine.Frame();
-		AudioSource[] sounds = GameObject.Find("Showroom").GetComponentsInChildren<AudioSource>();
+		AudioSource[] sounds = showroom.GetComponentsInChildren<AudioSource>();
 		Assert.All(sounds, s => Assert.Equal(0, s.volume));
 
 		Color[] mask = showroom.masks[1].GetPixels(0);
