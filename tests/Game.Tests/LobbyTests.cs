@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The online lobby (job 13): the game in Settings, through its own WWW requests, against a lobby started
+/// The online lobby: the game in Settings, through its own WWW requests, against a lobby started
 /// for each test; the other player, Bob, is played by plain requests to the lobby.
 /// </summary>
 public class LobbyTests : OnlinePlay {

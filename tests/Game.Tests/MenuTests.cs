@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The start and the menus (PLAN jobs 1 to 6), through the example's scenes and commands.</summary>
+/// <summary>The start and the menus, through the example's scenes and commands.</summary>
 public class MenuTests : Play, IDisposable {
 	public MenuTests() => Defaults();
 

@@ -12,7 +12,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The online race (job 14): this process plays one player through the game's own code; the other player is an
+/// The online race: this process plays one player through the game's own code; the other player is an
 /// example process of its own (its own home, its requests sent to the lobby through http_proxy) driven by the
 /// start's commands. Both meet in the lobby started for each test and race peer to peer on loopback.
 /// </summary>

@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The race (PLAN jobs 8 to 12 and 15) on the example's fixed islands, through the game's scripts.</summary>
+/// <summary>The race on the example's fixed islands, through the game's scripts.</summary>
 public class RaceTests : Play, IDisposable {
 	static readonly string[] Axes = { "Acceleration", "Steering", "Brake", "GearUp", "GearDown", "Joy1LX" };
 
