@@ -127,8 +127,8 @@ public class GUISettingss :MonoBehaviour {
 			maxwidth=widthLimit;
 			maxheight=widthLimit*Screen.height/Screen.width;
 		}
-        // Locks every control while hideoptions is set. Line 287 undoes this before the version
-        // button and the flags.
+        // Locks every control while hideoptions is set. The check after the New Island toggle undoes
+        // this before the version button and the flags.
         if (hideoptions) GUI.enabled=false;
 
 		prevGame=selectionGame;
@@ -175,7 +175,7 @@ public class GUISettingss :MonoBehaviour {
 		}
         GUI.Label(new Rect(maxwidth/2+230,maxheight/2+80,200,40),LanguageManager.GetText("Sounds Volume")); 
         volumeFX=GUI.HorizontalSlider(new Rect(maxwidth/2+230,maxheight/2+120,120,40),volumeFX, 0.0F, 1.0F);
-        // Locks the mode buttons while disabled is set. Line 168 unlocks them again.
+        // Locks the mode buttons while disabled is set. The check after the grids unlocks them again.
         if (disabled) GUI.enabled=false;
 
         GUI.skin=skintop;
@@ -256,7 +256,7 @@ public class GUISettingss :MonoBehaviour {
 
 					GUI.skin=skinrest;
                     if (GUI.Button(new Rect(maxwidth*0.5f-100,maxheight*0.5f+100,145,60),LanguageManager.GetText("SettingsInvite"))) {
-                        // inviteTime starts the 30 s timeout checked on line 260.
+                        // inviteTime starts the 30 s timeout checked with Cancel below.
                         inviteTime=Time.time;    						
 						GUIQuabetix.instance.Invite();
 					}
@@ -274,7 +274,7 @@ public class GUISettingss :MonoBehaviour {
                         if (GUI.Button(new Rect(maxwidth*0.5f-50,maxheight*0.5f+60,95,60),LanguageManager.GetText("Yes"))) { //Accepted
                             StartCoroutine(GUIQuabetix.instance.SendMsg (GUIQuabetix.protocol+" Invitation accepted from "+GUIQuabetix.username+" to "+GUIQuabetix.invitedby));
                             
-                            // This reverses the mapping on line 142 for the game name received
+                            // This reverses the selectionGame mapping above for the game name received
                             // with the invitation. Example: "Mediterranean Off-Road" is i = 5,
                             // giving island 2 and track 2, or track 3 on a counter course. A name
                             // not found in Game leaves the current choice unchanged.
@@ -357,7 +357,7 @@ public class GUISettingss :MonoBehaviour {
         // locked.
         GUI.enabled=true;
         GUI.skin = skinFlags[0];
-        // The twelve flag grids use the same offset scheme as the mode grids on line 162.
+        // The twelve flag grids use the same offset scheme as the mode grids above.
         // skinFlags needs at least twelve skins, and defaultLanguage ends up in 0..11.
         defaultLanguage=GUI.SelectionGrid(new Rect(maxwidth/2-360,maxheight-60,60,60),defaultLanguage,new string[]{string.Empty},1);
         GUI.skin = skinFlags[1];
