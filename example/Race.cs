@@ -191,7 +191,7 @@ public static class Race {
 		});
 		GameObject fps = Make("FPS");
 		Add<GUIText>(fps);
-		Add<dz>(fps, d => d.CustomText = new GUIStyle());
+		Add<FPSCounter>(fps, d => d.CustomText = new GUIStyle());
 		Add<InstructionsOverlay>(Make("InstructionsOverlay"), o => {
 			o.desktopOverlay = Tex("desktopoverlay"); o.mobileOverlay = Tex("mobileoverlay"); o.CustomText = new GUIStyle();
 		});

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// FPS label, averaged over updateInterval seconds.
 /// </summary>
-public class dz : MonoBehaviour 
+public class FPSCounter : MonoBehaviour 
 {
 	public float updateInterval = 0.5f;
 		public GUIStyle CustomText;
@@ -13,7 +13,7 @@ public class dz : MonoBehaviour
 		private int maxwidth;
 		private int maxheight;
 
-    private string fameRateTxt;
+    private string frameRateTxt;
 	
 	// Use this for initialization
 	void Start() 
@@ -43,7 +43,7 @@ public class dz : MonoBehaviour
         if( timeleft <= 0.0 ) 
         {
           	// display two fractional digits (f2 format)
-            fameRateTxt ="FPS: " + (accum / frames).ToString("f2");
+            frameRateTxt ="FPS: " + (accum / frames).ToString("f2");
             timeleft = updateInterval;
             accum = 0.0f;
             frames = 0;
@@ -70,6 +70,6 @@ public class dz : MonoBehaviour
 		
 		CustomText.fontSize = 25;
 		CustomText.normal.textColor = Color.white;
-		GUI.Label(new Rect(50, maxheight - 110, 200, 40), fameRateTxt, CustomText);
+		GUI.Label(new Rect(50, maxheight - 110, 200, 40), frameRateTxt, CustomText);
 	}
 }
