@@ -282,22 +282,22 @@ public class Car : MonoBehaviour
         {
             if ((GUICounter.accelcontrol == 1 || CheckPointsControl.currentnumber > 0))
             {
-                float driftangle = 1;
+                float throttle = 1;
                 // An AI car placed "2nd" and farther away than the threshold cuts its throttle to
                 // 50/distance, clamped to 0.7..1. At distance 60 that gives 0.83.
                 if (CheckPointsControl.myposition == "2nd")
                 {
-                    int distanceoneway2 = 0;
+                    int holdBackDistance = 0;
                     if (GUISettingss.proracer)
-                        distanceoneway2 = 50;
+                        holdBackDistance = 50;
                     else
-                        distanceoneway2 = 10;
-                    if (CheckPointsControl.thedistance > distanceoneway2)
+                        holdBackDistance = 10;
+                    if (CheckPointsControl.thedistance > holdBackDistance)
                     {
-                        driftangle = Mathf.Clamp(50/CheckPointsControl.thedistance,0.7f,1);
+                        throttle = Mathf.Clamp(50/CheckPointsControl.thedistance,0.7f,1);
                     }
                 }
-                motorInput = driftangle * GUICounter.accelcontrol;
+                motorInput = throttle * GUICounter.accelcontrol;
 
                 // Increase waypoint
                 float distancetowp = Vector2.Distance(new Vector2(myposition.x, myposition.z), new Vector2(activeWayPoint.position.x, activeWayPoint.position.z));

@@ -83,14 +83,14 @@ public class CarSpawnPrefab : MonoBehaviour
 		GetComponent<AudioSource>().Play();
 		yield return new WaitForSeconds(0.5f);
 
-		GameObject mmyycar = GameObject.Find("Car");
+		GameObject car = GameObject.Find("Car");
 		// The check is written as a negated >= so a NaN height also counts as below water and the
 		// car is reset to the spawn point.
-		if (!(mmyycar.transform.position.y >= UnderwaterEffects.waterLevel)){
-			mmyycar.transform.position = transform.position;
-			mmyycar.transform.rotation = transform.rotation;
-			mmyycar.GetComponent<Rigidbody>().velocity = new  Vector3(0,0,0);
-			mmyycar.GetComponent<Rigidbody>().angularVelocity = new Vector3(0,0,0);
+		if (!(car.transform.position.y >= UnderwaterEffects.waterLevel)){
+			car.transform.position = transform.position;
+			car.transform.rotation = transform.rotation;
+			car.GetComponent<Rigidbody>().velocity = new  Vector3(0,0,0);
+			car.GetComponent<Rigidbody>().angularVelocity = new Vector3(0,0,0);
 		}
 		carcreated = true;
 	}

@@ -58,26 +58,26 @@ public class GUICounter : MonoBehaviour
 
     public void OnGUI()
     {
-        float num = (float)Screen.width;
-        float num2 = (float)Screen.height;
-        this.width = (float)Screen.width;
-        this.height = (float)Screen.height;
+        float maxwidth = Screen.width;
+        float maxheight = Screen.height;
+        this.width = Screen.width;
+        this.height = Screen.height;
         // On narrow or mobile screens the GUI is scaled so layout works in a virtual width of
         // widthLimit. With widthLimit 1024 and a 512x384 screen, the scale is 0.5 and the virtual
         // height is 1024*384/512 = 768.
         if (Screen.width < GUISettingss.widthLimit || PlayIntroSound.isMobile)
         {
-            GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.AngleAxis(0f, new Vector3(0f, 1f, 0f)), new Vector3(1f * (float)Screen.width / (float)GUISettingss.widthLimit, 1f * (float)Screen.width / (float)GUISettingss.widthLimit, 1f));
-            num = (float)GUISettingss.widthLimit;
-            num2 = (float)(GUISettingss.widthLimit * Screen.height / Screen.width);
+            GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.AngleAxis(0f, new Vector3(0f, 1f, 0f)), new Vector3(1f * Screen.width / GUISettingss.widthLimit, 1f * Screen.width / GUISettingss.widthLimit, 1f));
+            maxwidth = GUISettingss.widthLimit;
+            maxheight = GUISettingss.widthLimit * Screen.height / Screen.width;
         }
         this.boxWidth = 128f;
         this.boxHeight = 128f;
-        this.boxXCoord = num / 2f - this.boxWidth / 2f;
+        this.boxXCoord = maxwidth / 2f - this.boxWidth / 2f;
         // The box sits 235 units above the vertical centre, so on a 768-high virtual screen its
         // top edge is at y 149.
-        this.boxYCoord = num2 / 2f - 235f;
-        if (this.showCount) GUI.Box(new Rect(this.boxXCoord, this.boxYCoord, this.boxWidth, this.boxHeight), this.countTexture, (GUIStyle)string.Empty);
+        this.boxYCoord = maxheight / 2f - 235f;
+        if (this.showCount) GUI.Box(new Rect(this.boxXCoord, this.boxYCoord, this.boxWidth, this.boxHeight), this.countTexture, string.Empty);
     }
 
     /// <summary>
@@ -311,7 +311,7 @@ public class GUINavegation : MonoBehaviour
         {
             // Clear the flag before loading so the next frame cannot load the scene a second time.
             loadgame = false;
-            if ((bool)finishtext) finishtext.text = string.Empty;
+            if (finishtext) finishtext.text = string.Empty;
             gamestate = "RESTART";
             loading = true;
             SceneManager.LoadScene(GUISettingss.Game[GUISettingss.selectionGame]);
@@ -338,7 +338,7 @@ public class GUINavegation : MonoBehaviour
         {
             // Same virtual-width scaling as GUICounter. maxwidth and maxheight are in scaled
             // units, so every button rect below uses them instead of Screen sizes.
-            GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.AngleAxis(0f, new Vector3(0f, 1f, 0f)), new Vector3(1f * (float)Screen.width / (float)GUISettingss.widthLimit, 1f * (float)Screen.width / (float)GUISettingss.widthLimit, 1f));
+            GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.AngleAxis(0f, new Vector3(0f, 1f, 0f)), new Vector3(1f * Screen.width / GUISettingss.widthLimit, 1f * Screen.width / GUISettingss.widthLimit, 1f));
             this.maxwidth = GUISettingss.widthLimit;
             this.maxheight = GUISettingss.widthLimit * Screen.height / Screen.width;
         }
@@ -362,9 +362,9 @@ public class GUINavegation : MonoBehaviour
             // back to true after the last button so later controls still work.
             if (GUISettingss.selectionMode == 2) GUI.enabled = false;
             GUI.skin = skinleft;
-            if (GUI.Button(new Rect((float)(this.maxwidth / 2 - 240), 0f, 120f, 60f), gamebutton))
+            if (GUI.Button(new Rect(this.maxwidth / 2 - 240, 0f, 120f, 60f), gamebutton))
             {
-                if ((bool)finishtext) finishtext.text = string.Empty;
+                if (finishtext) finishtext.text = string.Empty;
                 gamestate = "RESTART";
                 loading = true;
                 // Leaving Settings through the game button saves prefs first, because a scene load
@@ -378,7 +378,7 @@ public class GUINavegation : MonoBehaviour
             else
                 if (GUI.Button(new Rect(this.maxwidth / 2 - 120, 0, 120, 60), LanguageManager.GetText("Settings")))
             {
-                if ((bool)finishtext) finishtext.text = string.Empty;
+                if (finishtext) finishtext.text = string.Empty;
                 // ConnectionGUI is destroyed before entering Settings, so that object does not
                 // carry into Settings.
                 Destroy(GameObject.Find("ConnectionGUI"));
@@ -389,7 +389,7 @@ public class GUINavegation : MonoBehaviour
             else
                 if (GUI.Button(new Rect(this.maxwidth / 2, 0, 120, 60), LanguageManager.GetText("Instructions")))
             {
-                if ((bool)finishtext) finishtext.text = string.Empty;
+                if (finishtext) finishtext.text = string.Empty;
                 SceneManager.LoadScene("Instructions");
             }
             GUI.skin = skinright;
@@ -398,7 +398,7 @@ public class GUINavegation : MonoBehaviour
             else
                 if (GUI.Button(new Rect(this.maxwidth / 2 + 120, 0, 120, 60), LanguageManager.GetText("About")))
             {
-                if ((bool)finishtext) finishtext.text = string.Empty;
+                if (finishtext) finishtext.text = string.Empty;
                 SceneManager.LoadScene("About");
             }
             if (GUISettingss.selectionMode == 2) GUI.enabled = true;
@@ -406,7 +406,7 @@ public class GUINavegation : MonoBehaviour
         GUI.skin = skinalone;
         if (finished && messagenabler)
         {
-            GUI.Label(new Rect(this.maxwidth / 2 - 200, this.maxheight / 2 - 50, 400, 300), string.Empty, (GUIStyle)"box");
+            GUI.Label(new Rect(this.maxwidth / 2 - 200, this.maxheight / 2 - 50, 400, 300), string.Empty, "box");
             // The peer whose GUIQuabetix.server is false chooses Yes or No. The other peer is set
             // to restart at once and can only cancel.
             if (!GUIQuabetix.server)

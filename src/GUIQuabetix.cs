@@ -373,8 +373,8 @@ public class GUIQuabetix : MonoBehaviour
 					{
 						for (int i=0; i<names.Count;i++)
 						{
-							string uu=(names[i]);
-							if (uu.Substring(uu.IndexOf("#")+1)==username)
+							string entry=names[i];
+							if (entry.Substring(entry.IndexOf("#")+1)==username)
 							connected=true;
 						}
 					}
@@ -419,7 +419,7 @@ public class GUIQuabetix : MonoBehaviour
 					{
 						for (int i=0; i<names.Count;i++)
 						{
-							if ((names[i] as string).Substring((names[i] as string).IndexOf("#")+1)==username)
+							if (names[i].Substring(names[i].IndexOf("#")+1)==username)
 							connected=true;
 						}
 					}
@@ -502,7 +502,7 @@ public class GUIQuabetix : MonoBehaviour
 			
 			lastID=usersonline.Substring(0,usersonline.IndexOf("^"));
 			usersonline=usersonline.Substring(usersonline.IndexOf("^")+1);
-			string tempstr1=usersonline.Substring(0,usersonline.IndexOf("^"))+"|";
+			string myinfo=usersonline.Substring(0,usersonline.IndexOf("^"))+"|";
 			usersonline=usersonline.Substring(usersonline.IndexOf("^")+1)+"|";
 			List<string> names=new List<string>();
 			while(usersonline.Length>1)
@@ -520,9 +520,9 @@ public class GUIQuabetix : MonoBehaviour
 				statuslist=new string[names.Count];
 				for (int i=0; i<names.Count;i++)
 				{
-					string uu=(names[i] as string);
-					statuslist[i]=uu.Substring(0,uu.IndexOf("#"));
-					friendslist[i]=uu.Substring(uu.IndexOf("#")+1);
+					string entry=names[i];
+					statuslist[i]=entry.Substring(0,entry.IndexOf("#"));
+					friendslist[i]=entry.Substring(entry.IndexOf("#")+1);
 					if (friendslist[i]==username)
 					statuslist[i]="me";
 					if (invited!="" && invited==friendslist[i])
@@ -558,14 +558,14 @@ public class GUIQuabetix : MonoBehaviour
 			}else{
 				disconncounter=0;
 			}
-			while(tempstr1.Length>1)
+			while(myinfo.Length>1)
 			{
-				string requestID=tempstr1.Substring(0,tempstr1.IndexOf("*"));
-				tempstr1=tempstr1.Substring(tempstr1.IndexOf("*")+1);
-				string senderName=tempstr1.Substring(tempstr1.IndexOf("#")+1,tempstr1.IndexOf("*")-tempstr1.IndexOf("#")-1);
-				tempstr1=tempstr1.Substring(tempstr1.IndexOf("*")+1);
-				string lastdata=tempstr1.Substring(0,tempstr1.IndexOf("|"));
-				tempstr1=tempstr1.Substring(tempstr1.IndexOf("|")+1);
+				string requestID=myinfo.Substring(0,myinfo.IndexOf("*"));
+				myinfo=myinfo.Substring(myinfo.IndexOf("*")+1);
+				string senderName=myinfo.Substring(myinfo.IndexOf("#")+1,myinfo.IndexOf("*")-myinfo.IndexOf("#")-1);
+				myinfo=myinfo.Substring(myinfo.IndexOf("*")+1);
+				string lastdata=myinfo.Substring(0,myinfo.IndexOf("|"));
+				myinfo=myinfo.Substring(myinfo.IndexOf("|")+1);
 				string[] summary=lastdata.Split(" "[0]);
 				if (senderName==opponent)
 				{

@@ -63,7 +63,7 @@ public class GUIQuabetixGame : MonoBehaviour
             datastring = datastring.Substring(datastring.IndexOf("^") + 1);
             string myinfo = (datastring.Substring(0, datastring.IndexOf("^")) + "|");
             datastring = (datastring.Substring(datastring.IndexOf("^") + 1) + "|");
-            List<string> array = new List<string>();
+            List<string> entries = new List<string>();
             // Each room entry is "name#id*...|" and must contain '*'. Entries whose part before
             // '*' contains "quabetix" in any case are skipped. The loop stops when only the
             // appended '|' is left.
@@ -71,22 +71,22 @@ public class GUIQuabetixGame : MonoBehaviour
             {
                 if (datastring.Substring(0, datastring.IndexOf("*")).ToLower().IndexOf("quabetix") < 0)
                 {
-                    array.Add(datastring.Substring(0, datastring.IndexOf("*")));
+                    entries.Add(datastring.Substring(0, datastring.IndexOf("*")));
                 }
                 datastring = datastring.Substring(datastring.IndexOf("|") + 1);
             }
             bool opponentfound = false;
 
-            if (array.Count > 0)
+            if (entries.Count > 0)
             {
-                var userids = new string[array.Count];
-                var usernames = new string[array.Count];
-                for (int i = 0; i < array.Count; i++)
+                var names = new string[entries.Count];
+                var statuses = new string[entries.Count];
+                for (int i = 0; i < entries.Count; i++)
                 {
-                    // The opponent is matched on the id after '#', not on the name.
-                    usernames[i] = (array[i] as string).Substring(0, (array[i] as string).IndexOf("#"));
-                    userids[i] = (array[i] as string).Substring((array[i] as string).IndexOf("#") + 1);
-                    if (GUIQuabetix.opponent == userids[i]) opponentfound = true;
+                    // The opponent is matched on the name after '#', not on the status before it.
+                    statuses[i] = entries[i].Substring(0, entries[i].IndexOf("#"));
+                    names[i] = entries[i].Substring(entries[i].IndexOf("#") + 1);
+                    if (GUIQuabetix.opponent == names[i]) opponentfound = true;
                 }
             }
 

@@ -33,7 +33,7 @@ public class GUIRadar : MonoBehaviour
     public virtual void Update()
     {
         yradar = (int) (Camera.main.pixelRect.height - 50);
-        if ((bool) mycar && (bool) othercar)
+        if (mycar && othercar)
         {
             // The rival is put in the player's local space, so +z is straight ahead and the radar
             // turns with the car. Dividing by 10 maps 10 world units to one radar pixel.
@@ -41,28 +41,28 @@ public class GUIRadar : MonoBehaviour
             relative.x = relative.x / 10;
             relative.z = relative.z / 10;
         }
-        string opa;
+        string place;
         if (GUISettingss.selectionMode == 0)
         {
             postext = "\n" + LanguageManager.GetText("Checkpoints") + "\n" + CheckPointsControl.currentnumber + " / " + (GUITimer.lastCP + 1);
         }
         else
         {
-            opa = CheckPointsControl.myposition;
+            place = CheckPointsControl.myposition;
             if (GUISettingss.defaultLanguage > 0)
             {
                 // Outside the default language, any position other than "1St" shows as "2", so
                 // this assumes a two-car race.
                 if (CheckPointsControl.myposition == "1St")
-                    opa = "1";
+                    place = "1";
                 else
-                    opa = "2";
+                    place = "2";
             }
             // Language 10 puts the word before the number.
             if (GUISettingss.defaultLanguage == 10)
-                postext = LanguageManager.GetText("Place") + " " + opa + "\n\n" + LanguageManager.GetText("Checkpoints") + "\n" + CheckPointsControl.currentnumber + " / " + (GUITimer.lastCP + 1);
+                postext = LanguageManager.GetText("Place") + " " + place + "\n\n" + LanguageManager.GetText("Checkpoints") + "\n" + CheckPointsControl.currentnumber + " / " + (GUITimer.lastCP + 1);
             else
-                postext = opa + " " + LanguageManager.GetText("Place") + "\n\n" + LanguageManager.GetText("Checkpoints") + "\n" + CheckPointsControl.currentnumber + " / " + (GUITimer.lastCP + 1);
+                postext = place + " " + LanguageManager.GetText("Place") + "\n\n" + LanguageManager.GetText("Checkpoints") + "\n" + CheckPointsControl.currentnumber + " / " + (GUITimer.lastCP + 1);
             // This flags only the change into first place after at least one checkpoint, so the
             // start-line position does not trigger it.
             if (CheckPointsControl.myposition != prevposition && CheckPointsControl.myposition == "1St" && CheckPointsControl.currentnumber > 0)
@@ -89,32 +89,32 @@ public class GUIRadar : MonoBehaviour
         }
         xradar = 50;
         yradar = maxheight - 50;
-        Matrix4x4 vector;
-        float num;
+        Matrix4x4 matrix;
+        float sweepAngle;
         if (GUISettingss.selectionMode > 0)
         {
-            if ((bool) mycar && (bool) othercar)
+            if (mycar && othercar)
             {
                 // Distance is capped at 50, the radar's radius in GUI units, so a far rival stays
                 // pinned to the rim. With relative (30, 40) it is 50 and draws at the edge, while
                 // (60, 80) is clamped from 100 to 50.
                 float magnitude = Mathf.Clamp(new Vector2(relative.x, relative.z).magnitude, 0f, 50f);
-                float num4 = Mathf.Atan2(relative.x, relative.z);
-                float num5 = magnitude * Mathf.Sin(num4);
-                float num6 = magnitude * Mathf.Cos(num4);
+                float angle = Mathf.Atan2(relative.x, relative.z);
+                float side = magnitude * Mathf.Sin(angle);
+                float ahead = magnitude * Mathf.Cos(angle);
                 GUI.DrawTexture(new Rect(xradar - 50, yradar - 50, 100, 100), radartext);
                 // Screen y grows downward, so the forward offset is subtracted. The 14px dot is
                 // offset by 7 so that it is centred.
-                GUI.DrawTexture(new Rect(xradar + num5 - 7, yradar - num6 - 7, 14, 14), radarpoint);
+                GUI.DrawTexture(new Rect(xradar + side - 7, yradar - ahead - 7, 14, 14), radarpoint);
                 if (!PlayIntroSound.isMobile && Screen.width >= GUISettingss.widthLimit)
                 {
                     // RotateAroundPivot changes GUI.matrix, so it is saved here and restored after
                     // the sweep. Otherwise the later labels would draw rotated.
-                    vector = GUI.matrix;
-                    num = Time.time * 100;
-                    GUIUtility.RotateAroundPivot(num, new Vector2(xradar, yradar));
+                    matrix = GUI.matrix;
+                    sweepAngle = Time.time * 100;
+                    GUIUtility.RotateAroundPivot(sweepAngle, new Vector2(xradar, yradar));
                     GUI.DrawTexture(new Rect(xradar - 50, yradar - 50, 100, 100), radarTriangle);
-                    GUI.matrix = vector;
+                    GUI.matrix = matrix;
                 }
             }
         }

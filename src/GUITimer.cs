@@ -66,21 +66,21 @@ public class GUITimer : MonoBehaviour {
 	private float boxXCoord, boxYCoord;
 	public virtual void OnGUI(){
 
-		float tAux1 = Screen.width;
-		float tAux2 = Screen.height;
+		float maxwidth = Screen.width;
+		float maxheight = Screen.height;
 		width = Screen.width;
 		height = Screen.height;
 
 		if (Screen.width < GUISettingss.widthLimit || PlayIntroSound.isMobile) {
 			GUI.matrix = Matrix4x4.TRS (Vector3.zero, Quaternion.AngleAxis (0, new Vector3 (0, 1, 0)), new Vector3 ((1.0f*Screen.width) / GUISettingss.widthLimit, (1.0f*Screen.width) / GUISettingss.widthLimit, 1));
-			tAux1 = GUISettingss.widthLimit;
-			tAux2 = GUISettingss.widthLimit * Screen.height / Screen.width;
+			maxwidth = GUISettingss.widthLimit;
+			maxheight = GUISettingss.widthLimit * Screen.height / Screen.width;
 		}
 
 		boxWidth = 726;
 		boxHeight = 362;
-		boxXCoord = tAux1/2 - boxWidth/2;
-		boxYCoord = tAux2/2 - 275;
+		boxXCoord = maxwidth/2 - boxWidth/2;
+		boxYCoord = maxheight/2 - 275;
 
 		if (lostRace)
 			msgTexture = lostTextures[GUISettingss.defaultLanguage];

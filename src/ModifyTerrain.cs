@@ -351,9 +351,9 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 	}
 	public virtual void BuildTrack()
 	{
-		UnityScript.Lang.Array array = new UnityScript.Lang.Array();
-		UnityScript.Lang.Array array2 = new UnityScript.Lang.Array();
-		UnityScript.Lang.Array array3 = new UnityScript.Lang.Array();
+		UnityScript.Lang.Array points = new UnityScript.Lang.Array();
+		UnityScript.Lang.Array tiltsL = new UnityScript.Lang.Array();
+		UnityScript.Lang.Array tiltsR = new UnityScript.Lang.Array();
 		float prevHeight = 0;
 		float finalHeight = 0;
 		float endHeight = 0;
@@ -416,9 +416,9 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 			{
 				height = 22;
 			}
-			array.Add(new Vector3(xpos + 1000, height, zpos + 1000));
-			array2.Add(0);
-			array3.Add(0);
+			points.Add(new Vector3(xpos + 1000, height, zpos + 1000));
+			tiltsL.Add(0);
+			tiltsR.Add(0);
 			if (i == 31)
 			{
 				// Spawns the car 4 units above the road and 2 units to the side of ray 31.
@@ -431,7 +431,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 		int leftline = 1;
 		int bridges = 10;
 		track trackScript = (track)this.gameObject.GetComponent("track");
-		trackScript.CreateTrack(array, 20, 6, 20, array2, array3, textN, rightline, leftline, true, terrainTextures, splatmap, bridges);
+		trackScript.CreateTrack(points, 20, 6, 20, tiltsL, tiltsR, textN, rightline, leftline, true, terrainTextures, splatmap, bridges);
 	}
 	public virtual void CreateCheckPoints()
 	{

@@ -119,12 +119,12 @@ public class Showroom : MonoBehaviour
             }
         }
 
-        var tempR = (MeshRenderer)mainSpray1.GetComponent(typeof(MeshRenderer));
+        var sprayRenderer = (MeshRenderer)mainSpray1.GetComponent(typeof(MeshRenderer));
         // The spray texture lives in the second material slot, so both renderers need at least two
         // materials.
-        tempR.materials[1].mainTexture = mainSprayText[GUISettingss.selectCar];
-        tempR = (MeshRenderer)mainSpray2.GetComponent(typeof(MeshRenderer));
-        tempR.materials[1].mainTexture = mainSprayText[GUISettingss.selectCar];
+        sprayRenderer.materials[1].mainTexture = mainSprayText[GUISettingss.selectCar];
+        sprayRenderer = (MeshRenderer)mainSpray2.GetComponent(typeof(MeshRenderer));
+        sprayRenderer.materials[1].mainTexture = mainSprayText[GUISettingss.selectCar];
 
         CarSpawnPrefab.carTextures = carTextures;
         CarSpawnPrefab.masks = masks;
@@ -171,10 +171,10 @@ public class Showroom : MonoBehaviour
             cars[GUISettingss.selectCar].SetActiveRecursively(true);
             GUISettingss.selectedColor = tempColors[GUISettingss.selectCar];
 
-            var tempR = (MeshRenderer)mainSpray1.GetComponent(typeof(MeshRenderer));
-            tempR.materials[1].mainTexture = mainSprayText[GUISettingss.selectCar];
-            tempR = (MeshRenderer)mainSpray2.GetComponent(typeof(MeshRenderer));
-            tempR.materials[1].mainTexture = mainSprayText[GUISettingss.selectCar];            
+            var sprayRenderer = (MeshRenderer)mainSpray1.GetComponent(typeof(MeshRenderer));
+            sprayRenderer.materials[1].mainTexture = mainSprayText[GUISettingss.selectCar];
+            sprayRenderer = (MeshRenderer)mainSpray2.GetComponent(typeof(MeshRenderer));
+            sprayRenderer.materials[1].mainTexture = mainSprayText[GUISettingss.selectCar];            
         }
 
         prevcar = GUISettingss.selectCar;
@@ -196,32 +196,32 @@ public class Showroom : MonoBehaviour
     /// <summary>
     /// Per channel: result = original*mask + colour*(1-mask). Mask 1 keeps the original, mask 0
     /// takes the colour. Example: r 0.8, mask 0.25, colour 0.2 gives 0.8*0.25 + 0.2*0.75 = 0.35.
-    /// Alpha is unchanged. Mask and texture need the same pixel count, and x*X+y visits every index
+    /// Alpha is unchanged. Mask and texture need the same pixel count, and x*width+y visits every index
     /// once only when the texture is square.
     /// </summary>
     public virtual void ModifyTexture(Texture2D carTexture, Texture2D mask, Color theColor) 
     {
-        var X = carTexture.width;
-        var Y = carTexture.height;
+        var width = carTexture.width;
+        var height = carTexture.height;
         
-        var Diff = carTexture.GetPixels(0);
+        var pixels = carTexture.GetPixels(0);
         var texMask = mask.GetPixels(0);
        
-        for (var x=0; x<X; x++)
+        for (var x=0; x<width; x++)
         {
-            for (var y=0; y<Y; y++)
+            for (var y=0; y<height; y++)
             {
-                Diff[x*X+y].r = Mathf.Clamp( Diff[x*X+y].r * texMask[x*X+y].r +
-                    theColor.r * (1-texMask[x*X+y].r),0,1);
+                pixels[x*width+y].r = Mathf.Clamp( pixels[x*width+y].r * texMask[x*width+y].r +
+                    theColor.r * (1-texMask[x*width+y].r),0,1);
                 
-                Diff[x*X+y].g = Mathf.Clamp( Diff[x*X+y].g * texMask[x*X+y].g +
-                    theColor.g * (1-texMask[x*X+y].g),0,1);
+                pixels[x*width+y].g = Mathf.Clamp( pixels[x*width+y].g * texMask[x*width+y].g +
+                    theColor.g * (1-texMask[x*width+y].g),0,1);
                 
-                Diff[x*X+y].b = Mathf.Clamp( Diff[x*X+y].b * texMask[x*X+y].b +
-                    theColor.b * (1-texMask[x*X+y].b),0,1);
+                pixels[x*width+y].b = Mathf.Clamp( pixels[x*width+y].b * texMask[x*width+y].b +
+                    theColor.b * (1-texMask[x*width+y].b),0,1);
             }
         }        
-        carTexture.SetPixels(Diff,0);        
+        carTexture.SetPixels(pixels,0);        
         carTexture.Apply();
     }
 
