@@ -16,7 +16,7 @@ public class BrakeLights : MonoBehaviour
 	public void  Start (){
 		// The parent object must carry a Car component, because Update reads its brakeInput every
 		// frame.
-		carscript = transform.parent.GetComponent("Car") as Car;
+		carscript = transform.parent.GetComponent<Car>();
         brakelight1.enabled = false;
         brakelight2.enabled = false;
         brakelight3.enabled = false;

@@ -442,10 +442,10 @@ public class Car : MonoBehaviour
 	/// </summary>
 	public void  Awake (){
 		GetComponent<Rigidbody>().centerOfMass = centerOfMass;
-		scriptWheelFL = wheelFL.GetComponent("Wheel") as Wheel;
-		scriptWheelFR = wheelFR.GetComponent("Wheel") as Wheel;
-		scriptWheelBL = wheelBL.GetComponent("Wheel") as Wheel;
-		scriptWheelBR = wheelBR.GetComponent("Wheel") as Wheel;
+		scriptWheelFL = wheelFL.GetComponent<Wheel>();
+		scriptWheelFR = wheelFR.GetComponent<Wheel>();
+		scriptWheelBL = wheelBL.GetComponent<Wheel>();
+		scriptWheelBR = wheelBR.GetComponent<Wheel>();
 		if(frontWheelDrive)scriptWheelFL.driven  = scriptWheelFR.driven  = true;
 		if(rearWheelDrive)scriptWheelBL.driven  = scriptWheelBR.driven  = true;
 		scriptWheelFL.car  = this;

@@ -21,7 +21,7 @@ public class CarNetworkInit : MonoBehaviour {
   
   	// ChangeColor looks the remote car up by this name.
   	this.name = "CarRemote";
-	((Car)GetComponent(typeof(Car))).SetEnableUserInput(false);
+	GetComponent<Car>().SetEnableUserInput(false);
 	(GetComponent("NetworkRigidbody") as MonoBehaviour).enabled = true;
 	GUIRadar.othercar = this.transform;
   
@@ -108,8 +108,7 @@ public class CarNetworkInit : MonoBehaviour {
 				
 				
 			
-				MeshRenderer meshRend =null;
-				meshRend = (MeshRenderer) carroceria.GetComponentInChildren(typeof(MeshRenderer));
+				MeshRenderer meshRend = carroceria.GetComponentInChildren<MeshRenderer>();
           		meshRend.material.mainTexture = NewText;
 				theText = NewText.GetPixels(0);
 			

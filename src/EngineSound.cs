@@ -55,7 +55,7 @@ public class EngineSound : MonoBehaviour
 		}
 		// Linear map of motor speed magnitude; motorSpeed 0 gives 461.5 * 10000 / 7100 = 650, so
 		// the idle sample plays at pitch 650/700.
-		acelerador = (68.125f * Mathf.Abs(((Car)transform.GetComponent("Car")).motorSpeed) + 461.5f) * 10000f / 7100f;
+		acelerador = (68.125f * Mathf.Abs(transform.GetComponent<Car>().motorSpeed) + 461.5f) * 10000f / 7100f;
 		if (!(acelerador >= 1000f))
 		{
 			// Fades idle out and 1k in between 700 and 1000; at 650 the raw volumes 1.17 and -0.17

@@ -12,7 +12,7 @@ public class LetterAnimation : MonoBehaviour {
 	bool illum;
 	// Use this for initialization
 	void Start () {
-		myMR = (MeshRenderer) gameObject.GetComponent(typeof(MeshRenderer));
+		myMR = gameObject.GetComponent<MeshRenderer>();
 		
 		
 		// Taken once at start, so the fade-back always targets the first material's starting

@@ -430,7 +430,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 		int rightline = 2;
 		int leftline = 1;
 		int bridges = 10;
-		track trackScript = (track)this.gameObject.GetComponent("track");
+		track trackScript = this.gameObject.GetComponent<track>();
 		trackScript.CreateTrack(points, 20, 6, 20, tiltsL, tiltsR, textN, rightline, leftline, true, terrainTextures, splatmap, bridges);
 	}
 	public virtual void CreateCheckPoints()
@@ -454,7 +454,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 				// already named CP0 to CP5 would be picked up instead.
 				GameObject checkpointfull = GameObject.Find(checkpointGround.name);
 				checkpointfull.transform.parent = checkpointsparent;
-				CheckPointsControl mycp = (CheckPointsControl)checkpointfull.GetComponent("CheckPointsControl");
+				CheckPointsControl mycp = checkpointfull.GetComponent<CheckPointsControl>();
 				mycp.mynumber = 0;
 				timer.startCheckPoint = checkpointfull;
 				torre.position = new Vector3(xpos + 1000, height + 10, zpos + 990);
@@ -468,7 +468,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 				Vector3 angles = checkpointfull.transform.eulerAngles;
 				angles.y = 315;
 				checkpointfull.transform.eulerAngles = angles;
-				CheckPointsControl mycp = (CheckPointsControl)checkpointfull.GetComponent("CheckPointsControl");
+				CheckPointsControl mycp = checkpointfull.GetComponent<CheckPointsControl>();
 				mycp.mynumber = 1;
 			}
 			if (i == 128)
@@ -480,7 +480,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 				Vector3 angles = checkpointfull.transform.eulerAngles;
 				angles.y = 45;
 				checkpointfull.transform.eulerAngles = angles;
-				CheckPointsControl mycp = (CheckPointsControl)checkpointfull.GetComponent("CheckPointsControl");
+				CheckPointsControl mycp = checkpointfull.GetComponent<CheckPointsControl>();
 				mycp.mynumber = 2;
 			}
 			if (i == 192)
@@ -492,7 +492,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 				Vector3 angles = checkpointfull.transform.eulerAngles;
 				angles.y = 315;
 				checkpointfull.transform.eulerAngles = angles;
-				CheckPointsControl mycp = (CheckPointsControl)checkpointfull.GetComponent("CheckPointsControl");
+				CheckPointsControl mycp = checkpointfull.GetComponent<CheckPointsControl>();
 				mycp.mynumber = 3;
 			}
 			if (i == 256)
@@ -504,7 +504,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 				Vector3 angles = checkpointfull.transform.eulerAngles;
 				angles.y = 45;
 				checkpointfull.transform.eulerAngles = angles;
-				CheckPointsControl mycp = (CheckPointsControl)checkpointfull.GetComponent("CheckPointsControl");
+				CheckPointsControl mycp = checkpointfull.GetComponent<CheckPointsControl>();
 				mycp.mynumber = 4;
 			}
 			if (i == 30)
@@ -513,7 +513,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 				checkpointGround.name = "CP" + 5;
 				GameObject checkpointfull = GameObject.Find(checkpointGround.name);
 				checkpointfull.transform.parent = checkpointsparent;
-				CheckPointsControl mycp = (CheckPointsControl)checkpointfull.GetComponent("CheckPointsControl");
+				CheckPointsControl mycp = checkpointfull.GetComponent<CheckPointsControl>();
 				mycp.mynumber = 5;
 				timer.finishCheckPoint = checkpointfull;
 			}
@@ -637,7 +637,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 			if (GUISettingss.selectionMode == 2)
 			{
 				GUINavegation.StopGame();
-				yield return new WaitForSeconds((float)2);
+				yield return new WaitForSeconds(2);
 			}
 			SceneManager.LoadScene("Settings");
 		}
@@ -673,7 +673,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 		if (!string.IsNullOrEmpty(hs_post.error))
 		{
 			Debug.Log("ERROR " + hs_post.error);
-			yield return new WaitForSeconds((float)1);
+			yield return new WaitForSeconds(1);
 			// Posts once more after a failure; the RPC below goes out whatever the second result
 			// is.
 			hs_post = new WWW("http://www.islandserver.example/IslandRacer/addisland.php", form);
@@ -694,7 +694,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 			if (GUISettingss.selectionMode == 2)
 			{
 				GUINavegation.StopGame();
-				yield return new WaitForSeconds((float)2);
+				yield return new WaitForSeconds(2);
 			}
 			SceneManager.LoadScene("Settings");
 		}
@@ -723,7 +723,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 			yield return StartCoroutine(CancelTerrainImport());
 			yield break;
 		}
-		string line = ((object)linesArr[0]).ToString();
+		string line = linesArr[0].ToString();
 		UnityScript.Lang.Array arr = (UnityScript.Lang.Array)line.Split(new char[] { " "[0] });
 		if (arr.length < numberofrays + 2)
 		{
@@ -733,7 +733,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 		i = 0;
 		while (i < numberofrays + 2)
 		{
-			string arri = ((object)arr[i]).ToString();
+			string arri = arr[i].ToString();
 			if (float.TryParse(arri.Replace(",", "."), NumberStyles.Float, NumberFormatInfo.InvariantInfo, out myFloat))
 			{
 				waypointx[i] = myFloat;
@@ -744,14 +744,14 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 				if (GUISettingss.selectionMode == 2)
 				{
 					GUINavegation.StopGame();
-					yield return new WaitForSeconds((float)2);
+					yield return new WaitForSeconds(2);
 				}
 				SceneManager.LoadScene("Settings");
 				yield break;
 			}
 			i++;
 		}
-		line = ((object)linesArr[1]).ToString();
+		line = linesArr[1].ToString();
 		arr = (UnityScript.Lang.Array)line.Split(new char[] { " "[0] });
 		if (arr.length < numberofrays + 2)
 		{
@@ -761,7 +761,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 		i = 0;
 		while (i < numberofrays + 2)
 		{
-			string arri = ((object)arr[i]).ToString();
+			string arri = arr[i].ToString();
 			if (float.TryParse(arri.Replace(",", "."), NumberStyles.Float, NumberFormatInfo.InvariantInfo, out myFloat))
 			{
 				waypointy[i] = myFloat;
@@ -772,14 +772,14 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 				if (GUISettingss.selectionMode == 2)
 				{
 					GUINavegation.StopGame();
-					yield return new WaitForSeconds((float)2);
+					yield return new WaitForSeconds(2);
 				}
 				SceneManager.LoadScene("Settings");
 				yield break;
 			}
 			i++;
 		}
-		line = ((object)linesArr[2]).ToString();
+		line = linesArr[2].ToString();
 		arr = (UnityScript.Lang.Array)line.Split(new char[] { " "[0] });
 		// Removes the empty entry left by the trailing space after the last height.
 		arr.pop();
@@ -787,7 +787,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 		i = 0;
 		while (i < arr.length)
 		{
-			string arri = ((object)arr[i]).ToString();
+			string arri = arr[i].ToString();
 			if (float.TryParse(arri.Replace(",", "."), NumberStyles.Float, NumberFormatInfo.InvariantInfo, out myFloat))
 			{
 				heightData[i] = myFloat;
@@ -798,7 +798,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 				if (GUISettingss.selectionMode == 2)
 				{
 					GUINavegation.StopGame();
-					yield return new WaitForSeconds((float)2);
+					yield return new WaitForSeconds(2);
 				}
 				SceneManager.LoadScene("Settings");
 				yield break;
@@ -839,7 +839,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 		if (GUISettingss.selectionMode == 2)
 		{
 			GUINavegation.StopGame();
-			yield return new WaitForSeconds((float)2);
+			yield return new WaitForSeconds(2);
 		}
 		SceneManager.LoadScene("Settings");
 	}

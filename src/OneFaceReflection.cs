@@ -103,7 +103,7 @@ public class OneFaceReflection : MonoBehaviour
 
 	public virtual void InitCubemap()
 	{
-		if (!(bool)cam)
+		if (!cam)
 		{
 			GameObject camGo = new GameObject("CubemapCamera", typeof(Camera));
 			camGo.hideFlags = HideFlags.HideAndDontSave;
@@ -118,7 +118,7 @@ public class OneFaceReflection : MonoBehaviour
 			// Disabled so it only renders through RenderToCubemap.
 			cam.enabled = false;
 		}
-		if (!(bool)rtex)
+		if (!rtex)
 		{
 			rtex = new RenderTexture(cubemapSize, cubemapSize, 16);
 			rtex.isPowerOfTwo = true;
@@ -133,7 +133,7 @@ public class OneFaceReflection : MonoBehaviour
 	public virtual void OnDisable()
 	{
 		UnityEngine.Object.DestroyImmediate(tbox);
-		if ((bool)cam) UnityEngine.Object.DestroyImmediate(cam.gameObject);
+		if (cam) UnityEngine.Object.DestroyImmediate(cam.gameObject);
 		UnityEngine.Object.DestroyImmediate(rtex);
 	}
 }

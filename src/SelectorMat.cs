@@ -23,7 +23,7 @@ public class SelectorMat : MonoBehaviour
 	
 	public virtual void ChangeMaterial()
 	{
-		MeshRenderer myobject = this.gameObject.GetComponent(typeof(MeshRenderer)) as MeshRenderer;
+		MeshRenderer myobject = this.gameObject.GetComponent<MeshRenderer>();
 		myobject.material = mymaterials[GUISettingss.selectionGame];
 	}
 }

@@ -60,10 +60,10 @@ public class SettingsCameraControl : MonoBehaviour
         // frame.
         if (this.distance != this.prevd || x != prevx || y != prevy)
         {
-            Quaternion quaternion = Quaternion.Euler(y, x, (float)0);
+            Quaternion quaternion = Quaternion.Euler(y, x, 0);
             // Places the camera distance units back along the rotated -Z from the target, so it
             // orbits at a fixed radius.
-            Vector3 vector = quaternion * new Vector3((float)0, (float)0, -distance) + this.target.position;
+            Vector3 vector = quaternion * new Vector3(0, 0, -distance) + this.target.position;
             this.transform.rotation = quaternion;
             this.transform.position = vector;
         }

@@ -119,11 +119,11 @@ public class Showroom : MonoBehaviour
             }
         }
 
-        var sprayRenderer = (MeshRenderer)mainSpray1.GetComponent(typeof(MeshRenderer));
+        var sprayRenderer = mainSpray1.GetComponent<MeshRenderer>();
         // The spray texture lives in the second material slot, so both renderers need at least two
         // materials.
         sprayRenderer.materials[1].mainTexture = mainSprayText[GUISettingss.selectCar];
-        sprayRenderer = (MeshRenderer)mainSpray2.GetComponent(typeof(MeshRenderer));
+        sprayRenderer = mainSpray2.GetComponent<MeshRenderer>();
         sprayRenderer.materials[1].mainTexture = mainSprayText[GUISettingss.selectCar];
 
         CarSpawnPrefab.carTextures = carTextures;
@@ -171,9 +171,9 @@ public class Showroom : MonoBehaviour
             cars[GUISettingss.selectCar].SetActiveRecursively(true);
             GUISettingss.selectedColor = tempColors[GUISettingss.selectCar];
 
-            var sprayRenderer = (MeshRenderer)mainSpray1.GetComponent(typeof(MeshRenderer));
+            var sprayRenderer = mainSpray1.GetComponent<MeshRenderer>();
             sprayRenderer.materials[1].mainTexture = mainSprayText[GUISettingss.selectCar];
-            sprayRenderer = (MeshRenderer)mainSpray2.GetComponent(typeof(MeshRenderer));
+            sprayRenderer = mainSpray2.GetComponent<MeshRenderer>();
             sprayRenderer.materials[1].mainTexture = mainSprayText[GUISettingss.selectCar];            
         }
 

@@ -133,8 +133,8 @@ public class TachoMeter : MonoBehaviour {
 			carGO = GameObject.Find("Car");
 			if (carGO != null) {
 				carFound = true;
-				soundScript = (EngineSound) carGO.GetComponent("EngineSound");
-				carScript = (Car) carGO.GetComponent("Car");
+				soundScript = carGO.GetComponent<EngineSound>();
+				carScript = carGO.GetComponent<Car>();
 			}
 			counter++;
 			yield return new WaitForSeconds(0.5f);

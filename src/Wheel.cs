@@ -83,7 +83,7 @@ public class Wheel : MonoBehaviour {
 	    waterlevel = UnderwaterEffects.waterLevel;
         splashing = false;
         
-	    carscript = (Car)parent.GetComponent("Car");
+	    carscript = parent.GetComponent<Car>();
 	    sidewaysFrictionRoad = carscript.sidewaysFrictionRoad;
 		sidewaysFrictionDirt = carscript.sidewaysFrictionDirt;
 		sidewaysDamp = carscript.sidewaysDamp;
@@ -101,12 +101,12 @@ public class Wheel : MonoBehaviour {
 		forwardStiffnessFactor = carscript.forwardStiffnessFactor;
 		
 		//invoke the skidmark
-		skidmarks = (Skidmarks)UnityEngine.Object.FindObjectOfType(typeof(Skidmarks));
+		skidmarks = UnityEngine.Object.FindObjectOfType<Skidmarks>();
 		
 		dirteffect = transform.Find("Dirt FX");
 		if(dirteffect)
 		{
-			modifiedColors = ((ParticleAnimator)dirteffect.GetComponent(typeof(ParticleAnimator))).colorAnimation;
+			modifiedColors = dirteffect.GetComponent<ParticleAnimator>().colorAnimation;
 			ChangeParticleColor(MaterialSwap.browncolor);
 		}
 		
@@ -478,7 +478,7 @@ public class Wheel : MonoBehaviour {
 		modifiedColors[3] = newcolor;
 		modifiedColors[4] = newcolor;
 		
-		((ParticleAnimator)dirteffect.GetComponent(typeof(ParticleAnimator))).colorAnimation = modifiedColors;
+		dirteffect.GetComponent<ParticleAnimator>().colorAnimation = modifiedColors;
 	}
 	
 	public virtual void OnDrawGizmos () {
