@@ -3,8 +3,6 @@ using UnityEngine;
 [System.Serializable]
 public class AssignSplatMap : MonoBehaviour {
 	public Texture2D splatMap;
-	public AssignSplatMap() {
-	}
 	public virtual void OnTriggerEnter(Collider other) {
 		Transform parent = other.gameObject.transform.parent;
 		if (parent == null || parent.parent == null) return;

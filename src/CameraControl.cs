@@ -164,7 +164,6 @@ public class CameraControl : MonoBehaviour
     
     void LateUpdate () 
     {
-		bool tr = true;
         if (target && cameranumber == 1) 
         {
 			//Adjust distance of camera
@@ -231,7 +230,7 @@ public class CameraControl : MonoBehaviour
 		}
 		
 		//Look back camera
-		if(temcamera == tr)
+		if(temcamera)
 		{
 			transform.position = cameraback.position;
 			transform.rotation = cameraback.rotation;

@@ -68,8 +68,7 @@ public class CarNetworkInit : MonoBehaviour {
 
 	float w = carTexture.width;
 	float h = carTexture.height;
-	Color[] theMask;
-	theMask = mask.GetPixels(0);
+	Color[] theMask = mask.GetPixels(0);
 	
 	int i;
 	int j;

@@ -62,8 +62,7 @@ public class CarSpawnPrefab : MonoBehaviour
 		mycar.name = "Car";
 		if(GUISettingss.selectedColor < 8 )ChangeColor();
 		if (GUISettingss.selectionMode == 1){
-			Vector3 pos = new Vector3();
-			pos = transform.TransformPoint(Vector3.left * dist);	
+			Vector3 pos = transform.TransformPoint(Vector3.left * dist);	
 			Transform compcar;
 			if (GUISettingss.sameCar)
 				compcar =  Instantiate(computerPrefab[GUISettingss.selectCar], pos,  transform.rotation);	

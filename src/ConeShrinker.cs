@@ -13,10 +13,8 @@ public class ConeShrinker : MonoBehaviour
 	void OnCollisionEnter (Collision collision) {
 		if (collision.gameObject.layer == 9)
 		{
-			float tempz = 0.06f;
-			this.transform.localScale = new Vector3(this.transform.localScale.x, this.transform.localScale.y, tempz);
-			float tempx = 0.4f;
-			this.transform.localScale = new Vector3(tempx, this.transform.localScale.y, this.transform.localScale.z);
+			this.transform.localScale = new Vector3(this.transform.localScale.x, this.transform.localScale.y, 0.06f);
+			this.transform.localScale = new Vector3(0.4f, this.transform.localScale.y, this.transform.localScale.z);
 			shrinked = true;
 			thecar = collision.gameObject;
 		}
@@ -27,24 +25,19 @@ public class ConeShrinker : MonoBehaviour
 		if(shrinked == true)
 		{
 			// Only the x spin is forced. The y and z spin are kept as they are.
-			float tempx = 0.5f;
-			this.GetComponent<Rigidbody>().angularVelocity = new Vector3(tempx, this.GetComponent<Rigidbody>().angularVelocity.y, this.GetComponent<Rigidbody>().angularVelocity.z);
+			this.GetComponent<Rigidbody>().angularVelocity = new Vector3(0.5f, this.GetComponent<Rigidbody>().angularVelocity.y, this.GetComponent<Rigidbody>().angularVelocity.z);
 		}
 
 		if (shrinked && (!thecar || (thecar.transform.position - this.transform.position).magnitude > 10.0f))
 		{
-			float tempz = Mathf.Lerp(this.transform.localScale.z, 0.3f, Time.deltaTime);
-			this.transform.localScale = new Vector3(this.transform.localScale.x, this.transform.localScale.y, tempz);
-			float tempx = Mathf.Lerp(this.transform.localScale.x, 0.3f, Time.deltaTime);
-			this.transform.localScale = new Vector3(tempx, this.transform.localScale.y, this.transform.localScale.z);
+			this.transform.localScale = new Vector3(this.transform.localScale.x, this.transform.localScale.y, Mathf.Lerp(this.transform.localScale.z, 0.3f, Time.deltaTime));
+			this.transform.localScale = new Vector3(Mathf.Lerp(this.transform.localScale.x, 0.3f, Time.deltaTime), this.transform.localScale.y, this.transform.localScale.z);
 			// Lerp only approaches 0.3, so it snaps once z passes 0.295. Only z is tested, and x
 			// is set with it.
 			if(this.transform.localScale.z > 0.295f)
 			{
-				float tempz2 = 0.3f;
-				this.transform.localScale = new Vector3(this.transform.localScale.x, this.transform.localScale.y, tempz2);
-				float tempx2 = 0.3f;
-				this.transform.localScale = new Vector3(tempx2, this.transform.localScale.y, this.transform.localScale.z);
+				this.transform.localScale = new Vector3(this.transform.localScale.x, this.transform.localScale.y, 0.3f);
+				this.transform.localScale = new Vector3(0.3f, this.transform.localScale.y, this.transform.localScale.z);
 				shrinked = false;
 			}
 		}

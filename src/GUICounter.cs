@@ -571,10 +571,6 @@ public class GUINavegation : MonoBehaviour
 [Serializable]
 public class GUIPosition : MonoBehaviour
 {
-    public GUIPosition()
-    {
-    }
-
     public void Main()
     {
     }

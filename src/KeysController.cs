@@ -14,9 +14,6 @@ public class KeysController : MonoBehaviour {
 
     public string description, genericDesc;
 
-    public KeysController(){
-    }
-
     public void OnBecameVisible() {
         // Resets both textures, so a button hidden while hovered does not come back highlighted.
         this.GetComponent<Renderer>().material.SetTexture("_MainTex", this.normalText);

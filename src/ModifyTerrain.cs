@@ -70,10 +70,10 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 		roadvariation = 0.5f;
 		// Angle between two neighbouring rays: a full turn split into numberofrays-1 parts, so
 		// with 257 rays tf is 2π/256 and ray 256 lands back on ray 0's angle.
-		tf = (float)6.28318548F / (float)(numberofrays - 1);
+		tf = Mathf.PI * 2 / (numberofrays - 1);
 		// Quarter-turn eighth (π/4) added to every ray angle, which rotates the whole circuit by
 		// 45 degrees.
-		offset = 0.7853982f;
+		offset = Mathf.PI / 4;
 	}
 	public virtual void Start()
 	{
@@ -167,13 +167,9 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 		float[,] plainheights = plainterrain.GetHeights(0, 0, (int)width, (int)height);
 		float step = width - 1;
 		int i;
-		i = default(int);
 		int k;
-		k = default(int);
 		int p;
-		p = default(int);
 		int q;
-		q = default(int);
 		for (i = 0; i < width; i++)
 		{
 			for (k = 0; k < height; k++)
@@ -302,7 +298,6 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 	{
 		float[] hload = new float[numberofrays + 2];
 		int i;
-		i = default(int);
 		for (i = 0; i < numberofrays; i++)
 		{
 			// Base radius 680 ± 100, using cos(4θ), so every circuit has four bulges around the
@@ -522,7 +517,6 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 	public virtual void StoreTerrainData()
 	{
 		string path = GetPath();
-		GameObject terr = Terrain.activeTerrain.gameObject;
 		float width = terrain.heightmapWidth;
 		float height = terrain.heightmapHeight;
 		float[,] heights = terrain.GetHeights(0, 0, (int)width, (int)height);
@@ -621,7 +615,6 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 	public virtual IEnumerator ImportTerrainData()
 	{
 		string path = GetPath();
-		GameObject obj = Terrain.activeTerrain.gameObject;
 		FileInfo info = new FileInfo(path);
 		if (info != null && info.Exists)
 		{
@@ -710,14 +703,11 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 	public virtual IEnumerator ApplyTerrainInformation(string str)
 	{
 		float myFloat;
-		myFloat = default(float);
 		string textReader = Zipper.UnzipString(str);
 		// Three lines are expected: x waypoints, y waypoints and heights.
 		UnityScript.Lang.Array linesArr = (UnityScript.Lang.Array)textReader.Split(new char[] { "\n"[0] });
 		int i;
-		i = default(int);
 		int j;
-		j = default(int);
 		if (linesArr.length < 3)
 		{
 			yield return StartCoroutine(CancelTerrainImport());

@@ -73,14 +73,14 @@ public class PlayIntroSound : MonoBehaviour {
 		GUIQuabetix.username = PlayerPrefs.GetString("Username", "Username");
 		GUIQuabetix.password = PlayerPrefs.GetString("Password", string.Empty);
 		if (GUISettingss.selectionGame < 2) GUISettingss.showsettings = true; else GUISettingss.showsettings = false;
-		GUISettingss.music = (PlayerPrefs.GetInt("Music", 1) != 1 ? 0 : 1) != 0;
-		GUISettingss.newisland = (PlayerPrefs.GetInt("Randomizer", 1) != 1 ? 0 : 1) != 0;
-		GUISettingss.showOverlay = (PlayerPrefs.GetInt("ShowInstructions", 1) != 1 ? 0 : 1) != 0;
-		GUISettingss.countercourse = (PlayerPrefs.GetInt("CounterCourse", 0) != 1 ? 0 : 1) != 0;
-		GUISettingss.proracer = (PlayerPrefs.GetInt("ProRacer", 0) != 1 ? 0 : 1) != 0;
-		GUISettingss.noshadows = (PlayerPrefs.GetInt("FasterRender", 0) != 1 ? 0 : 1) != 0;
+		GUISettingss.music = PlayerPrefs.GetInt("Music", 1) == 1;
+		GUISettingss.newisland = PlayerPrefs.GetInt("Randomizer", 1) == 1;
+		GUISettingss.showOverlay = PlayerPrefs.GetInt("ShowInstructions", 1) == 1;
+		GUISettingss.countercourse = PlayerPrefs.GetInt("CounterCourse", 0) == 1;
+		GUISettingss.proracer = PlayerPrefs.GetInt("ProRacer", 0) == 1;
+		GUISettingss.noshadows = PlayerPrefs.GetInt("FasterRender", 0) == 1;
 		GUISettingss.volumeFX = PlayerPrefs.GetFloat("VolumeFX", 1f);
-		GUISettingss.manualGear = (PlayerPrefs.GetInt("ManualGear", 0) != 1 ? 0 : 1) != 0;
+		GUISettingss.manualGear = PlayerPrefs.GetInt("ManualGear", 0) == 1;
 		GUISettingss.selectIsland = Mathf.RoundToInt(GUISettingss.selectionGame / 2);
 		int courseOffset;
 		if (GUISettingss.countercourse) courseOffset = 1; else courseOffset = 0;
@@ -247,10 +247,10 @@ public class PlayIntroSound : MonoBehaviour {
 			GUIAbout.unlocked = false;
 		}
 		if (appStore == AppStore.Web) {
-			WWW versionWww = new WWW(string.Concat(string.Concat(("http://www.game-site.example/"), (gameNameURL)), ("/downloads/version.txt")));
+			WWW versionWww = new WWW("http://www.game-site.example/" + gameNameURL + "/downloads/version.txt");
 			yield return versionWww;
 			if (string.IsNullOrEmpty(versionWww.error)) publishedversion = versionWww.text;
-			versionWww = new WWW(string.Concat(string.Concat(("http://www.game-site.example/"), (gameNameURL)), ("/downloads/mayorversion.txt")));
+			versionWww = new WWW("http://www.game-site.example/" + gameNameURL + "/downloads/mayorversion.txt");
 			yield return versionWww;
 			if (string.IsNullOrEmpty(versionWww.error)) publmayorversion = versionWww.text;
 		}
@@ -269,9 +269,9 @@ public class PlayIntroSound : MonoBehaviour {
 		GUI.Label(new Rect(xwidth / 2 - 200, yheight - 180, 400, 50), messageString);
 		if (appStore == AppStore.Web && publmayorversion != mayorversion) {
 			if (GUI.Button(new Rect(xwidth / 2 - 130, yheight - 80, 260, 60), LanguageManager.GetText("Download New Version"))) {
-				if (Application.platform == RuntimePlatform.OSXPlayer) Application.OpenURL(string.Concat(string.Concat(string.Concat(string.Concat(("http://www.game-site.example/"), (gameNameURL)), ("/downloads/MacOSX/")), (gameNameURL)), (".zip")));
-				if (Application.platform == RuntimePlatform.WindowsPlayer) Application.OpenURL(string.Concat(string.Concat(string.Concat(string.Concat(("http://www.game-site.example/"), (gameNameURL)), ("/downloads/Windows/")), (gameNameURL)), (".zip")));
-				if (Application.platform == RuntimePlatform.LinuxPlayer) Boo.Lang.Builtins.shell("xdg-open", string.Concat(string.Concat(string.Concat(string.Concat(("http://www.game-site.example/"), (gameNameURL)), ("/downloads/Linux/")), (gameNameURL)), (".zip")));
+				if (Application.platform == RuntimePlatform.OSXPlayer) Application.OpenURL("http://www.game-site.example/" + gameNameURL + "/downloads/MacOSX/" + gameNameURL + ".zip");
+				if (Application.platform == RuntimePlatform.WindowsPlayer) Application.OpenURL("http://www.game-site.example/" + gameNameURL + "/downloads/Windows/" + gameNameURL + ".zip");
+				if (Application.platform == RuntimePlatform.LinuxPlayer) Boo.Lang.Builtins.shell("xdg-open", "http://www.game-site.example/" + gameNameURL + "/downloads/Linux/" + gameNameURL + ".zip");
 			}
 		}
 		GUI.skin.label.alignment = TextAnchor.UpperLeft;

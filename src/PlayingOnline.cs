@@ -3,10 +3,6 @@ using UnityEngine;
 [System.Serializable]
 public class PlayingOnline : MonoBehaviour {
 
-    public PlayingOnline()
-    {
-    }
-
     public void Update(){
         // Nothing switches the anchor back to the left if the language later changes.
         if(GUISettingss.defaultLanguage == 10) {

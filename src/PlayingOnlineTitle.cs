@@ -3,10 +3,6 @@ using UnityEngine;
 [System.Serializable]
 public class PlayingOnlineTitle : MonoBehaviour {
 
-    public PlayingOnlineTitle()
-    {
-    }
-
     public void Update(){
         // The position is rewritten every frame before the height override, so the order matters.
         if(GUISettingss.defaultLanguage == 10) {
@@ -18,9 +14,8 @@ public class PlayingOnlineTitle : MonoBehaviour {
 
         // For these languages only y is raised to 1.4. The x and z set above stay as they are.
         if(GUISettingss.defaultLanguage == 2 || GUISettingss.defaultLanguage == 11) {
-            float desY = 1.4f;
             Vector3 localPos = this.transform.localPosition;
-            localPos.y = desY;
+            localPos.y = 1.4f;
             this.transform.localPosition = localPos;
         }
         this.GetComponent<TextMesh>().text = LanguageManager.GetText("PlayingOnlineTitleInst");

@@ -43,8 +43,6 @@ public class RandomCamera : MonoBehaviour {
 		  markers[i] = g.transform; 
 		} 
 
-		float _length = GetPathLength(); 
-
 		// Speed is divided by path length so fraction advances at a steady world speed; a
 		// zero-length path would give infinity.
 		_speed = speed / GetPathLength(); 

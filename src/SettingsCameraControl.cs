@@ -14,13 +14,6 @@ public class SettingsCameraControl : MonoBehaviour
     float prevy;
     float prevd;
 
-    public SettingsCameraControl()
-    {
-    }
-    
-    static SettingsCameraControl()
-    {
-    }
 	
 	/// <summary>
 	/// Yaw goes into x and pitch into y. The distance to the target stays fixed from here on.

@@ -237,14 +237,12 @@ public class Wheel : MonoBehaviour {
 			if(splash)
 			{
 				// At speed 20 splash particles get local x -1 and y 2.
-				var send = car.myspeed * -0.05f;
 				var v3 = splash.GetComponent<ParticleEmitter>().localVelocity;
-				v3.x = send;
+				v3.x = car.myspeed * -0.05f;
 				splash.GetComponent<ParticleEmitter>().localVelocity = v3;
 			
-				var sendy = car.myspeed * 0.1f;
 				var v3y = splash.GetComponent<ParticleEmitter>().localVelocity;
-				v3y.y = sendy;
+				v3y.y = car.myspeed * 0.1f;
 				splash.GetComponent<ParticleEmitter>().localVelocity = v3y;
 			}
 			
