@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using System.Xml.Serialization;
-using Boo.Lang.Runtime;
 using UnityScript.Lang;
 using UnityEngine.SceneManagement;
 
