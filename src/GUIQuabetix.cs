@@ -622,8 +622,8 @@ public class GUIQuabetix : MonoBehaviour
 						int finl=lastdata.Length-12;
 						senderpubip=lastdata.Substring(initp,finp-initp);
 						senderlocip=lastdata.Substring(finp+12,finl-(finp+12));
-						string sn=lastdata.Substring(lastdata.Length-1,1);
-						if (sn=="N")
+						string natStatus=lastdata.Substring(lastdata.Length-1,1);
+						if (natStatus=="N")
 						sendernat=true;
 						else
 						sendernat=false;

@@ -55,7 +55,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 	
 	public float[] waypointy;
 	
-	private float tf;
+	private float rayAngle;
 	
 	private float offset;
 	
@@ -69,8 +69,8 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 		numberofrays = 257;
 		roadvariation = 0.5f;
 		// Angle between two neighbouring rays: a full turn split into numberofrays-1 parts, so
-		// with 257 rays tf is 2π/256 and ray 256 lands back on ray 0's angle.
-		tf = Mathf.PI * 2 / (numberofrays - 1);
+		// with 257 rays rayAngle is 2π/256 and ray 256 lands back on ray 0's angle.
+		rayAngle = Mathf.PI * 2 / (numberofrays - 1);
 		// Quarter-turn eighth (π/4) added to every ray angle, which rotates the whole circuit by
 		// 45 degrees.
 		offset = Mathf.PI / 4;
@@ -296,13 +296,13 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 	}
 	public virtual void GenerateTrack()
 	{
-		float[] hload = new float[numberofrays + 2];
+		float[] radius = new float[numberofrays + 2];
 		int i;
 		for (i = 0; i < numberofrays; i++)
 		{
 			// Base radius 680 ± 100, using cos(4θ), so every circuit has four bulges around the
 			// island centre.
-			hload[i] = 680 + 100 * Mathf.Cos(4 * i * tf);
+			radius[i] = 680 + 100 * Mathf.Cos(4 * i * rayAngle);
 		}
 		// magnitude is the only amplitude used; magnitude2-4 are random draws that have no effect
 		// on the track.
@@ -310,7 +310,7 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 		int coeff = 4 * UnityEngine.Random.Range(2, 4);
 		for (i = 0; i < numberofrays * 0.25f; i++)
 		{
-			hload[i] = hload[i] + magnitude * 1;
+			radius[i] = radius[i] + magnitude * 1;
 		}
 		float magnitude2 = UnityEngine.Random.Range(20f, 80f);
 		int coeff2 = 4 * UnityEngine.Random.Range(2, 4);
@@ -318,30 +318,30 @@ public partial class ModifyTerrain : UnityEngine.MonoBehaviour
 		// of the base radius.
 		for (i = (int)(1 + numberofrays * 0.25f); i < numberofrays * 0.5f; i++)
 		{
-			hload[i] = hload[i] + magnitude * Mathf.Cos(coeff2 * i * tf);
+			radius[i] = radius[i] + magnitude * Mathf.Cos(coeff2 * i * rayAngle);
 		}
 		float magnitude3 = UnityEngine.Random.Range(20f, 80f);
 		int coeff3 = 4 * UnityEngine.Random.Range(2, 4);
 		for (i = (int)(1 + numberofrays * 0.5f); i < numberofrays * 0.75f; i++)
 		{
-			hload[i] = hload[i] + magnitude * Mathf.Cos(coeff3 * i * tf);
+			radius[i] = radius[i] + magnitude * Mathf.Cos(coeff3 * i * rayAngle);
 		}
 		float magnitude4 = UnityEngine.Random.Range(20f, 80f);
 		int coeff4 = 4 * UnityEngine.Random.Range(2, 4);
 		for (i = (int)(1 + numberofrays * 0.75f); i < (numberofrays); i++)
 		{
-			hload[i] = hload[i] + magnitude * Mathf.Cos(coeff4 * i * tf);
+			radius[i] = radius[i] + magnitude * Mathf.Cos(coeff4 * i * rayAngle);
 		}
 		// Ray numberofrays repeats the angle of ray 0 but copies the radius of ray 1, so the
 		// closing points overlap the start of the lap.
-		hload[numberofrays] = hload[1];
-		hload[numberofrays + 1] = hload[2];
+		radius[numberofrays] = radius[1];
+		radius[numberofrays + 1] = radius[2];
 		for (i = 0; i < numberofrays + 2; i++)
 		{
-			float tp = i * tf;
-			float r = hload[i];
-			waypointx[i] = r * Mathf.Cos(tp + offset);
-			waypointy[i] = r * Mathf.Sin(tp + offset);
+			float angle = i * rayAngle;
+			float r = radius[i];
+			waypointx[i] = r * Mathf.Cos(angle + offset);
+			waypointy[i] = r * Mathf.Sin(angle + offset);
 		}
 	}
 	public virtual void BuildTrack()
