@@ -134,12 +134,10 @@ namespace UnityEngine {
 		public override string name { get => gameObjectField?.name ?? base.name; set { if (gameObjectField != null) gameObjectField.name = value; else base.name = value; } }
 		public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 		public bool CompareTag(string t) => gameObject.tag == t;
-		public Component GetComponent(Type t) => gameObject.GetComponent(t);
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
 		public Component GetComponent(string t) => gameObject.GetComponent(t);
 		public Component[] GetComponents(Type t) => gameObject.GetComponents(t);
 		public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-		public Component GetComponentInChildren(Type t) => gameObject.GetComponentInChildren(t);
 		public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
 		public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) => gameObject.GetComponentsInChildren(t, includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
