@@ -13,7 +13,6 @@ public class SettingsCameraControl : MonoBehaviour
     float prevx;
     float prevy;
     float prevd;
-
 	
 	/// <summary>
 	/// Yaw goes into x and pitch into y. The distance to the target stays fixed from here on.
